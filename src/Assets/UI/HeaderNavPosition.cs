@@ -1,0 +1,9 @@
+namespace Assets.UI
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class HeaderNavPosition
+    {
+    }
+}

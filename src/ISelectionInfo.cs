@@ -1,0 +1,7 @@
+/// <summary>
+/// Reports whether the current selection is culled.
+/// </summary>
+interface ISelectionInfo
+{
+    bool IsSelectionCulled { get; }
+}
