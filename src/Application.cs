@@ -95,6 +95,7 @@ public class Application : CoreApplication
             }
         });
 
+        UniRx.Observable.EveryApplicationPause().Subscribe(OnApplicationPause);
         AppDomain.CurrentDomain.UnhandledException += ExceptionHandler;
     }
 

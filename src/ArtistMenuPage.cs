@@ -1,7 +1,6 @@
 using System.Linq;
 using Elmevex.Attributes;
 using Silphid.Extensions;
-using Silphid.Props;
 using Silphid.Sequencit;
 using Silphid.Sequencit.Input;
 using Silphid.Showzup;

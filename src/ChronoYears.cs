@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Shared;
 using Silphid.Extensions;
 using Silphid.Sequencit;
 using Silphid.Sequencit.Input;

@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using Silphid.Sequencit.Input;
 using Silphid.Showzup;
-using Silphid.Sequencit.Parallel;
 using Silphid.Sequencit;
 using UniRx;
 

@@ -59,7 +59,7 @@ public class GalaxyPage : View<Galaxy>, IOrbitCameraInfo, ISelectionInfo, IUIInf
 						// The gradient fades out only when switching to Chrono in portrait; any
 						// other case fades it back in.
 						var v = t.Item1.Target == Mode.Chrono
-                                && (t.Item2 == DeviceOrientation.Portrait || t.Item2 == DeviceOrientation.Portrait);
+                                && (t.Item2 == DeviceOrientation.Portrait || t.Item2 == DeviceOrientation.PortraitUpsideDown);
 
 						// Tweens from the current alpha, so a new change starts from wherever the
 						// previous fade stopped.

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.IO;
 using DG.Tweening;
 using UniRx;
+using Silphid.Sequencit;
 using UnityEngine.SceneManagement;
 
 public class InitialLoad : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Linq;
-using Shared;
 using Silphid.Extensions.DataTypes;
 
 /// <summary>

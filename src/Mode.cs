@@ -1,6 +1,4 @@
 using Silphid.Extensions.DataTypes;
-using Silphid.Routit;
-using Silphid.Routit.Params;
 using UnityEngine;
 
 public class Mode : ObjectEnum<Mode>

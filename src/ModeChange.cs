@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using Silphid.Extensions;
 using Silphid.Sequencit;
 using UnityEngine;

@@ -46,7 +46,7 @@ public class TextNode : Node {
         text.renderer.enabled = visible;
     }
 
-    protected void SetTextCollider(TextMeshPro[] texts) {
+    protected void SetTextCollider(params TextMeshPro[] texts) {
         // Average local position of all texts; throws on an empty array because Aggregate has no
         // seed.
         var center = texts.Select(t => t.transform.localPosition).Aggregate((x, y) => x + y) / texts.Length;

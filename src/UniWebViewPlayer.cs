@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Galaxy.Content;
-using Galaxy.UI;
 using JetBrains.Annotations;
 using Silphid.Sequencit;
 using Silphid.Showzup;
