@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 [ViewSize(1024, 768), Asset("res://Pages/TutorialPage")]
 public class TutorialPage : View<Tutorial>, ILoadable, IUIInfo, IAnalyticsPage {
-	public Button Close;
+	public Button CloseButton;
 
 	public override string ToString() {
 		return "Tutorial";
@@ -26,7 +26,7 @@ public class TutorialPage : View<Tutorial>, ILoadable, IUIInfo, IAnalyticsPage {
 	public string AnalyticsName => "Tutorial";
 
 	public IObservable<Unit> Load() {
-		Close.OnClickAsObservable().Subscribe(_ => ViewModel.Close()).AddTo(this);
+		CloseButton.OnClickAsObservable().Subscribe(_ => ViewModel.Close()).AddTo(this);
 		return Observable.ReturnUnit();
 	}
 }

@@ -113,7 +113,7 @@ namespace UniRx
         public static IScheduler Immediate => ImmediateScheduler.Instance;
 
         internal static event Action Tick;
-        private static bool _resetting;
+        private static bool _sweeping;
 
         static Scheduler()
         {
@@ -122,17 +122,24 @@ namespace UniRx
                 Raise();
                 MainThread.Drain();
                 MainThreadIgnoreTimeScale.Drain();
+                // Objects destroyed at the end of this frame are noticed at the start of the next one.
+                EngineLoop.Post(Sweep);
             };
             EngineLoop.Resetting += () =>
             {
-                // Completes the watchers of destroyed objects (AddTo, TakeUntilDestroy), then forgets the rest.
-                _resetting = true;
-                Raise();
-                _resetting = false;
+                Sweep();
                 Tick = null;
                 MainThread.Clear();
                 MainThreadIgnoreTimeScale.Clear();
             };
+        }
+
+        // Completes the watchers of destroyed objects (AddTo, TakeUntilDestroy, triggers) without ticking the others.
+        private static void Sweep()
+        {
+            _sweeping = true;
+            Raise();
+            _sweeping = false;
         }
 
         internal static void Guard(Action action)
@@ -168,7 +175,7 @@ namespace UniRx
                             o.OnNext(default);
                         o.OnCompleted();
                     }
-                    else if (!_resetting)
+                    else if (!_sweeping)
                         tick();
                 };
                 Tick += handler;

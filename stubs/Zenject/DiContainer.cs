@@ -47,16 +47,22 @@ namespace Zenject
 
     public class Binding<TContract> : Binding
     {
-        public Binding<TContract> WithId(object id) { Id = id; return this; }
+        public Binding<TContract> WithId(object id) => Set(() => Id = id);
         public Binding<TContract> To<TConcrete>() where TConcrete : TContract => To(typeof(TConcrete));
-        public Binding<TContract> To(Type concrete) { Concrete = concrete; return this; }
+        public Binding<TContract> To(Type concrete) => Set(() => Concrete = concrete);
         public Binding<TContract> ToSelf() => this;
-        public Binding<TContract> FromInstance(TContract instance) { Instance = instance; HasInstance = true; return this; }
-        public Binding<TContract> AsSingle(object id = null) { IsSingle = true; SingleId = id; return this; }
-        public Binding<TContract> AsTransient() { IsSingle = false; return this; }
-        public Binding<TContract> NonLazy() { IsNonLazy = true; return this; }
-        public Binding<TContract> WhenInjectedInto<T>() { Condition = t => t != null && typeof(T).IsAssignableFrom(t); return this; }
-        public Binding<TContract> WhenNotInjectedInto<T>() { Condition = t => t == null || !typeof(T).IsAssignableFrom(t); return this; }
+        public Binding<TContract> FromInstance(TContract instance) => Set(() => (Instance, HasInstance) = (instance, true));
+        public Binding<TContract> AsSingle(object id = null) => Set(() => (IsSingle, SingleId) = (true, id));
+        public Binding<TContract> AsTransient() => Set(() => IsSingle = false);
+        public Binding<TContract> NonLazy() => Set(() => IsNonLazy = true);
+        public Binding<TContract> WhenInjectedInto<T>() => Set(() => Condition = t => t != null && typeof(T).IsAssignableFrom(t));
+        public Binding<TContract> WhenNotInjectedInto<T>() => Set(() => Condition = t => t == null || !typeof(T).IsAssignableFrom(t));
+
+        private Binding<TContract> Set(Action change)
+        {
+            change();
+            return this;
+        }
     }
 
     public class DiContainer
