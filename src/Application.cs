@@ -130,7 +130,8 @@ public class Application : CoreApplication
         return _modelLoader.Load().ContinueWith(model => _nodeSystem.Load(model)
                 .Do(_ => _firstLoading.Dispose())
                 .Then(() => _nodeSystem.ChangeMode(Mode.City))
-                .Select(_ => (object) model));
+                .Select(_ => (object) model))
+            .DoOnError(_ => _firstLoading.Dispose());
     }
 
     protected override void OnStartupCompleted()

@@ -24,7 +24,7 @@ namespace Silphid.Extensions
         }
 
         public static bool IsAlmostZero(this float value) => Math.Abs(value) < Epsilon;
-        public static float Clamp(this float value, float min = 0, float max = 1) => value < min ? min : value > max ? max : value;
+        public static float Clamp(this float value, float min = 0, float max = 1) => Math.Min(Math.Max(value, Math.Min(min, max)), Math.Max(min, max));
         public static DateTime Clamp(this DateTime value, DateTime min, DateTime max) => value < min ? min : value > max ? max : value;
         public static float Minimum(this float value, float min) => Math.Max(value, min);
         public static int Minimum(this int value, int min) => Math.Max(value, min);

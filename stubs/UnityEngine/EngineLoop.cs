@@ -29,13 +29,19 @@ public static class EngineLoop
         List<Action> posted;
         lock (Gate) (posted, _posted) = (_posted, new List<Action>());
         posted.ForEach(Safe);
-        var all = GameObject.Live.ToArray();
-        var behaviours = all.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray();
-        foreach (var b in behaviours.Where(b => b.isOn && !b.started).ToArray())
+        GameObject[] all;
+        MonoBehaviour[] behaviours, starting;
+        do
         {
-            b.started = true;
-            b.Call("Start");
-        }
+            all = GameObject.Live.ToArray();
+            behaviours = all.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray();
+            starting = behaviours.Where(b => b.isOn && !b.started).ToArray();
+            foreach (var b in starting)
+            {
+                b.started = true;
+                b.Call("Start");
+            }
+        } while (starting.Length > 0);
         foreach (var b in behaviours) if (b.isOn && b.started) b.Call("Update");
         foreach (var b in behaviours) if (b.isOn && b.started) b.Call("LateUpdate");
         foreach (var r in all.SelectMany(g => g.components.OfType<Renderer>()).Where(r => r.isVisible != r.wasVisible).ToArray())
