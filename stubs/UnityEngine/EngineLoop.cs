@@ -69,6 +69,7 @@ public static class EngineLoop
         foreach (var g in GameObject.Live.Where(g => g.transform.parent is null).ToArray()) Safe(() => Object.Kill(g));
         GameObject.Live.Clear();
         Doomed.Clear();
+        Paused = null; // the previous run's pause listeners (EveryApplicationPause) went with it
         lock (Gate) _posted.Clear();
         Time.Reset();
         Input.Reset();
