@@ -21,6 +21,7 @@ public static class Program
             if (output != "")
                 Console.WriteLine(output);
         }
+        UnityEngine.PlayerPrefs.Save(); // the engine saves the preferences when the application quits
         return 0;
     }
 }
