@@ -32,8 +32,36 @@ public partial class Game
     public void Step(int frames = 1)
     {
         for (var i = 0; i < frames; i++)
+        {
+            FollowScreenOrientation();
             EngineLoop.Step();
+            FollowScreenOrientation();
+        }
     }
+
+    // As the engine does when the app sets Screen.orientation: an upright one turns the screen; AutoRotation turns it
+    // to the device's orientation if that one is allowed.
+    private ScreenOrientation _screenOrientation;
+
+    private void FollowScreenOrientation()
+    {
+        if (Screen.orientation == _screenOrientation)
+            return;
+        _screenOrientation = Screen.orientation;
+        if (Screen.orientation >= ScreenOrientation.Portrait && Screen.orientation <= ScreenOrientation.LandscapeRight)
+            Turn((DeviceOrientation)(int)Screen.orientation);
+        else if (Allowed(Input.deviceOrientation))
+            Turn(Input.deviceOrientation);
+    }
+
+    private static bool Allowed(DeviceOrientation o) => o switch
+    {
+        DeviceOrientation.Portrait => Screen.autorotateToPortrait,
+        DeviceOrientation.PortraitUpsideDown => Screen.autorotateToPortraitUpsideDown,
+        DeviceOrientation.LandscapeLeft => Screen.autorotateToLandscapeLeft,
+        DeviceOrientation.LandscapeRight => Screen.autorotateToLandscapeRight,
+        _ => false
+    };
 
     public void Wait(float seconds) => Step((int)Math.Round(seconds * 60));
 
@@ -154,9 +182,20 @@ public partial class Game
         var found = selectables.Where(s => s.name == name).ToList();
         if (found.Count == 0)
             found = selectables.Where(s => s.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name)).ToList();
+        if (found.Count == 0) // a prefab's button or toggle beside the text, in the innermost view showing it
+            found = selectables.Where(s => OwnerView(s.transform) is Component v
+                && v.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name && OwnerView(t.transform) == v)).ToList();
         if (found.Count == 0)
             return PressView(name, views.ToList());
         return found.Any(s => s is Button b ? b.Press() : s is Toggle t && t.Press()) ? "" : $"press {name}: cannot be pressed now";
+    }
+
+    private static Component OwnerView(Transform t)
+    {
+        for (; t != null; t = t.parent)
+            if (t.GetComponents<MonoBehaviour>().FirstOrDefault(b => b is IView) is Component view)
+                return view;
+        return null;
     }
 
     // A prefab's button calls a method of its view: the view's method named so, else the one method of a view showing
@@ -226,17 +265,21 @@ public partial class Game
         return "";
     }
 
-    // The device turns; an upright orientation (Portrait to LandscapeRight) turns the screen with it.
+    // The device turns; an upright orientation (Portrait to LandscapeRight) that autorotation allows turns the screen
+    // with it.
     public string Orient(DeviceOrientation orientation)
     {
         Input.deviceOrientation = orientation;
-        var portrait = orientation <= DeviceOrientation.PortraitUpsideDown;
-        if (orientation >= DeviceOrientation.Portrait && orientation <= DeviceOrientation.LandscapeRight)
-        {
-            int large = Math.Max(Screen.width, Screen.height), small = Math.Min(Screen.width, Screen.height);
-            (Screen.width, Screen.height) = portrait ? (small, large) : (large, small);
-            PlaceCanvases();
-        }
+        if (Allowed(orientation))
+            Turn(orientation);
         return "";
+    }
+
+    private void Turn(DeviceOrientation orientation)
+    {
+        var portrait = orientation <= DeviceOrientation.PortraitUpsideDown;
+        int large = Math.Max(Screen.width, Screen.height), small = Math.Min(Screen.width, Screen.height);
+        (Screen.width, Screen.height) = portrait ? (small, large) : (large, small);
+        PlaceCanvases();
     }
 }

@@ -53,16 +53,16 @@ public class GalaxyTests
         Assert.Equal(ui.DefaultLabelColor, ui.CityButtonLabel.color);
         Assert.Equal(ui.DefaultLabelColor, ui.ChronoButtonLabel.color);
 
-        // Origin gathers every node at the centre, with no group label; the Genre toggle, still on, brings Genre back.
+        // Origin gathers every node at the centre, with no group label; another mode's toggle brings its layout back.
         game.Execute("press OriginButton");
         game.Execute("wait 2");
         Assert.Equal(Mode.Origin, system.CurrentMode.Value);
         Assert.Equal(Vector3.zero, alma.transform.localPosition);
         Assert.DoesNotContain("Rock", game.Show());
-        Assert.Equal("", game.Execute("press GenreButton"));
+        Assert.Equal("", game.Execute("press CityButton"));
         game.Execute("wait 2");
-        Assert.Equal(Mode.Genre, system.CurrentMode.Value);
-        Assert.Contains("NameText: Rock", game.Show());
+        Assert.Equal(Mode.City, system.CurrentMode.Value);
+        Assert.Contains("Québec", game.Show());
     }
 
     [Fact]

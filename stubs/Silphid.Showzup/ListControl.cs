@@ -26,6 +26,9 @@ namespace Silphid.Showzup
                 _views.ForEach(x => Destroy(x.GameObject));
                 _views.Clear();
                 var parent = Container != null ? Container.transform : transform;
+                // The prefab's container lays out its items (a blank one stacks them, as a vertical layout group).
+                if (parent.GetComponent<UnityEngine.UI.LayoutGroup>() == null)
+                    parent.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
                 var items = viewModels.Cast<object>().ToList();
                 var cancelled = false;
                 Action<int> next = null;

@@ -124,16 +124,12 @@ public class Toggle : Selectable
         onValueChanged.Invoke(value);
     }
 
-    // The host's tap: flips isOn, except a toggle already on in a group that does not allow switching off: as the
-    // engine's, it stays on and reports the click again (onValueChanged with true).
+    // The host's tap: flips isOn, except a toggle already on in a group that does not allow switching off.
     public bool Press()
     {
-        if (!CanPress())
+        if (!CanPress() || _isOn && _group != null && !_group.allowSwitchOff)
             return false;
-        if (_isOn && _group != null && !_group.allowSwitchOff)
-            onValueChanged.Invoke(true);
-        else
-            isOn = !isOn;
+        isOn = !isOn;
         return true;
     }
 

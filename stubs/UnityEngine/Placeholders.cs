@@ -33,8 +33,8 @@ public static class Placeholders
         return go;
     }
 
-    // Null serialized fields (not of engine types): components and GameObjects get placeholders, arrays and lists
-    // are made empty, [Serializable] classes of the scripts are made and filled in turn.
+    // Null serialized fields (not of engine types): components and GameObjects get placeholders, unset colours are
+    // white, arrays and lists are made empty, [Serializable] classes of the scripts are made and filled in turn.
     private static void Fill(object o, Transform owner, int depth, int nesting)
     {
         for (var t = o.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
@@ -49,6 +49,8 @@ public static class Placeholders
                     value = Create(typeof(Transform), f.Name, owner, depth + 1).gameObject;
                 else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
                     value = Create(type, f.Name, owner, depth + 1);
+                else if (type == typeof(Color) && (Color)value == default(Color))
+                    value = Color.white; // a colour the prefab would set: visible, as a blank Graphic's
                 else if (type.IsArray)
                     value = Array.CreateInstance(type.GetElementType(), 0);
                 else if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
