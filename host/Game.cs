@@ -132,7 +132,7 @@ public partial class Game
         }
     }
 
-    private string After(string output, int frames = 3)
+    private string After(string output, int frames = 15)
     {
         if (!Settle(frames))
             output += (output == "" ? "" : "\n") + $"(still navigating after {Timeout} s)";
