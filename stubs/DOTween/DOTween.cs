@@ -143,26 +143,25 @@ namespace DG.Tweening
         }
 
         public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration) =>
-            new Tweener(() =>
-            {
-                var start = getter();
-                return t => setter(t >= 1f ? endValue : start + (endValue - start) * t);
-            }, duration);
+            Between(getter, setter, endValue, duration, (start, end) => t => start + (end - start) * t);
 
         public static Tweener To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration) =>
-            new Tweener(() =>
-            {
-                var start = getter();
-                return t => setter(t >= 1f ? endValue : start + (endValue - start) * t);
-            }, duration);
+            Between(getter, setter, endValue, duration, (start, end) => t => start + (end - start) * t);
 
         // Rotations tween their Euler angles, each axis the short way round.
         public static Tweener To(Func<Quaternion> getter, Action<Quaternion> setter, Vector3 endValue, float duration) =>
+            Between(() => getter().eulerAngles, x => setter(Quaternion.Euler(x)), endValue, duration, (start, end) =>
+            {
+                var delta = new Vector3(Turn(end.x - start.x), Turn(end.y - start.y), Turn(end.z - start.z));
+                return t => start + delta * t;
+            });
+
+        // The start value is read when the tween starts; the end value is set exactly at its end.
+        static Tweener Between<T>(Func<T> getter, Action<T> setter, T endValue, float duration, Func<T, T, Func<float, T>> path) =>
             new Tweener(() =>
             {
-                var start = getter().eulerAngles;
-                var delta = new Vector3(Turn(endValue.x - start.x), Turn(endValue.y - start.y), Turn(endValue.z - start.z));
-                return t => setter(Quaternion.Euler(t >= 1f ? endValue : start + delta * t));
+                var at = path(getter(), endValue);
+                return t => setter(t >= 1f ? endValue : at(t));
             }, duration);
 
         static float Turn(float angle)

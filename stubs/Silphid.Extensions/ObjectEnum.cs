@@ -39,7 +39,6 @@ namespace Silphid.Extensions.DataTypes
         }
 
         public static T FromId(int id) => All.FirstOrDefault(x => x.Id == id);
-        public static T FromName(string name) => All.FirstOrDefault(x => x.Name == name);
 
         public override string ToString() => Name;
     }

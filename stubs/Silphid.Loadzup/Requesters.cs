@@ -55,14 +55,9 @@ namespace Silphid.Loadzup
 
     public class HttpException : Exception
     {
-        public Uri Url { get; }
-        public int StatusCode { get; }
-
         public HttpException(Uri url, int statusCode, string reason, Exception inner = null)
             : base(statusCode != 0 ? $"HTTP {statusCode} {reason} for {url}" : $"Request for {url} failed: {reason}", inner)
         {
-            Url = url;
-            StatusCode = statusCode;
         }
     }
 }
@@ -116,13 +111,12 @@ namespace Silphid.Loadzup.Http
 
 namespace Silphid.Loadzup.Caching
 {
+    // The app passes none or Disk | LoadRefreshCache: both mean the origin first, refreshing the disk cache,
+    // and the cached copy when the origin fails.
     [Flags]
     public enum CachePolicy
     {
-        OriginOnly = 0,
-        // Use the disk cache: the cached copy when there is one, else the origin (then cached).
         Disk = 1,
-        // With Disk: the origin first, refreshing the cache; the cached copy when the origin fails.
         LoadRefreshCache = 2
     }
 
@@ -171,17 +165,8 @@ namespace Silphid.Loadzup.Caching
             _storage = storage;
         }
 
-        // No policy given: Disk | LoadRefreshCache (origin first, cache as fallback).
-        public IObservable<Response> Request(Uri uri, CachePolicy? policy = null)
-        {
-            var p = policy ?? CachePolicy.Disk | CachePolicy.LoadRefreshCache;
-            var origin = _requester.Request(uri, p);
-            if ((p & CachePolicy.Disk) == 0)
-                return origin;
-            origin = origin.Do(x => _storage.Save(uri, x));
-            if ((p & CachePolicy.LoadRefreshCache) == 0)
-                return Observable.Defer(() => _storage.Load(uri) is { } cached ? Observable.Return(cached) : origin);
-            return origin.Catch<Response, Exception>(ex =>
+        public IObservable<Response> Request(Uri uri, CachePolicy? policy = null) =>
+            _requester.Request(uri, policy).Do(x => _storage.Save(uri, x)).Catch<Response, Exception>(ex =>
             {
                 var cached = _storage.Load(uri);
                 if (cached == null)
@@ -189,6 +174,5 @@ namespace Silphid.Loadzup.Caching
                 Debug.LogWarning($"[Loadzup] {uri} from cache ({ex.Message})");
                 return Observable.Return(cached);
             });
-        }
     }
 }

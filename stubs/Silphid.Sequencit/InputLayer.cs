@@ -10,8 +10,6 @@ namespace Silphid.Sequencit.Input
     public interface IInputLayer
     {
         string Name { get; }
-        IInputLayer Parent { get; }
-        IEnumerable<IInputLayer> Children { get; }
         IEnumerable<IInputLayer> SelfAndDescendants { get; }
         IReadOnlyReactiveProperty<bool> IsEnabled { get; }
         IDisposable Disable(string reason);
@@ -24,7 +22,7 @@ namespace Silphid.Sequencit.Input
 
         readonly InputLayer _parent;
         readonly List<InputLayer> _children = new List<InputLayer>();
-        readonly Dictionary<object, string> _disablings = new Dictionary<object, string>();
+        readonly HashSet<object> _disablings = new HashSet<object>();
         readonly ReactiveProperty<bool> _isEnabled = new ReactiveProperty<bool>(true);
 
         // Layers are static in the app: a reset of the loop releases every handle.
@@ -47,8 +45,6 @@ namespace Silphid.Sequencit.Input
         }
 
         public string Name { get; }
-        public IInputLayer Parent => _parent;
-        public IEnumerable<IInputLayer> Children => _children;
         public IEnumerable<IInputLayer> SelfAndDescendants => new IInputLayer[] { this }.Concat(_children.SelectMany(x => x.SelfAndDescendants));
         public IReadOnlyReactiveProperty<bool> IsEnabled => _isEnabled;
 
@@ -62,7 +58,7 @@ namespace Silphid.Sequencit.Input
         public IDisposable Disable(string reason)
         {
             var token = new object();
-            _disablings.Add(token, reason);
+            _disablings.Add(token);
             Refresh();
             return System.Reactive.Disposables.Disposable.Create(() =>
             {
@@ -76,7 +72,5 @@ namespace Silphid.Sequencit.Input
             _isEnabled.Value = _disablings.Count == 0 && (_parent == null || _parent._isEnabled.Value);
             _children.ForEach(x => x.Refresh());
         }
-
-        public override string ToString() => $"{Name} ({(_isEnabled.Value ? "enabled" : "disabled: " + string.Join(", ", _disablings.Values))})";
     }
 }

@@ -28,8 +28,6 @@ namespace Silphid.Sequencit
 
         public void Add(Func<IObservable<Unit>> item) => _items.Add(item);
 
-        public void Add(IObservable<Unit> item) => Add(() => item);
-
         public void AddAction(Action action) => Add(() =>
         {
             action();
@@ -117,8 +115,6 @@ namespace Silphid.Sequencit
             foreach (var run in _runs.ToArray())
                 run.Start(item);
         }
-
-        public void Add(IObservable<Unit> item) => Add(() => item);
 
         public IDisposable Subscribe(IObserver<Unit> observer)
         {

@@ -17,8 +17,6 @@ namespace Silphid.Showzup
 
         private readonly List<IView> _views = new List<IView>();
 
-        public IReadOnlyList<IView> Views => _views;
-
         // Replaces the current views: each view is built, loaded, emitted, then shown, one after the other.
         public IObservable<IView> Present(IEnumerable viewModels, Options options = null) =>
             Observable.Create<IView>(observer =>

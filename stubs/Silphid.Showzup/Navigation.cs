@@ -38,15 +38,13 @@ namespace Silphid.Showzup
         public IView Target { get; }
         public float Duration { get; }
         public Parallel Parallel { get; }
-        public Options Options { get; }
 
-        public Nav(IView source, IView target, float duration, Parallel parallel, Options options)
+        public Nav(IView source, IView target, float duration, Parallel parallel)
         {
             Source = source;
             Target = target;
             Duration = duration;
             Parallel = parallel;
-            Options = options;
         }
     }
 
@@ -54,7 +52,7 @@ namespace Silphid.Showzup
     {
         public TView View { get; }
 
-        public Nav(Nav nav, TView view) : base(nav.Source, nav.Target, nav.Duration, nav.Parallel, nav.Options)
+        public Nav(Nav nav, TView view) : base(nav.Source, nav.Target, nav.Duration, nav.Parallel)
         {
             View = view;
         }
@@ -84,7 +82,6 @@ namespace Silphid.Showzup
         IReadOnlyReactiveProperty<bool> IsLoading { get; }
         IReadOnlyReactiveProperty<bool> CanPresent { get; }
         IReadOnlyReactiveProperty<bool> CanPop { get; }
-        IReadOnlyList<IView> History { get; }
         IObservable<Nav> PreNavigation { get; }
         IObservable<Nav> Navigation { get; }
         IObservable<Nav> PostNavigation { get; }
@@ -197,7 +194,7 @@ namespace Silphid.Showzup
         {
             _isLoading.Value = false;
             var duration = options?.Duration ?? _transitionResolver?.GetDuration(source, target, options) ?? 0;
-            var nav = new Nav(source, target, duration, new Parallel(), options);
+            var nav = new Nav(source, target, duration, new Parallel());
             _preNavigation.OnNext(nav);
             var removed = commit();
             if (isNew)

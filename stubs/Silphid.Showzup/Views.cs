@@ -54,12 +54,10 @@ namespace Silphid.Showzup
     [AttributeUsage(AttributeTargets.Class)]
     public class AssetAttribute : Attribute
     {
-        public string Uri { get; }
         public string[] Variants { get; }
 
         public AssetAttribute(string uri, params string[] variants)
         {
-            Uri = uri;
             Variants = variants;
         }
     }

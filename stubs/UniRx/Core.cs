@@ -1,33 +1,22 @@
 // Stand-in for UniRx (reactive extensions for Unity): Unit, ReactiveProperty family, Subject, disposables.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reactive.Subjects;
 using Rx = System.Reactive.Linq.Observable;
 
 namespace UniRx
 {
-    public struct Unit : IEquatable<Unit>
+    public struct Unit
     {
         public static Unit Default => default;
-        public bool Equals(Unit other) => true;
-        public override string ToString() => "()";
     }
 
     public interface IReadOnlyReactiveProperty<T> : IObservable<T>
     {
         T Value { get; }
-        bool HasValue { get; }
-    }
-
-    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-    {
-        new T Value { get; set; }
     }
 
     // Emits its value on subscribe and each change (a set to an equal value is no change).
-    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    public class ReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable
     {
         private readonly System.Reactive.Subjects.Subject<T> _changes = new System.Reactive.Subjects.Subject<T>();
         private T _value;
@@ -51,8 +40,6 @@ namespace UniRx
                     SetValueAndForceNotify(value);
             }
         }
-
-        public bool HasValue => true;
 
         public void SetValueAndForceNotify(T value)
         {
@@ -79,8 +66,6 @@ namespace UniRx
             _disposed = true;
             _changes.OnCompleted();
         }
-
-        public override string ToString() => _value?.ToString();
     }
 
     public class BoolReactiveProperty : ReactiveProperty<bool>
@@ -102,60 +87,40 @@ namespace UniRx
     }
 
     // Follows its source from construction on; emits its latest value on subscribe once it has one.
-    public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable
+    public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>
     {
         private readonly ReactiveProperty<T> _inner = new ReactiveProperty<T>();
-        private readonly IDisposable _source;
+        private bool _hasValue;
 
         public ReadOnlyReactiveProperty(IObservable<T> source)
         {
-            _source = source.Subscribe(x =>
+            source.Subscribe(x =>
             {
-                if (HasValue)
+                if (_hasValue)
                     _inner.Value = x;
                 else
                 {
-                    HasValue = true;
+                    _hasValue = true;
                     _inner.SetValueAndForceNotify(x);
                 }
             }, e => { }, _inner.Dispose);
         }
 
         public T Value => _inner.Value;
-        public bool HasValue { get; private set; }
-
-        public IDisposable Subscribe(IObserver<T> observer) => (HasValue ? _inner : Rx.Skip(_inner, 1)).Subscribe(observer);
-
-        public void Dispose()
-        {
-            _source.Dispose();
-            _inner.Dispose();
-        }
-
+        public IDisposable Subscribe(IObserver<T> observer) => (_hasValue ? _inner : Rx.Skip(_inner, 1)).Subscribe(observer);
     }
 
     public static class ReactivePropertyExtensions
     {
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source) => new ReadOnlyReactiveProperty<T>(source);
-
-        public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source, T initialValue = default)
-        {
-            var property = new ReactiveProperty<T>(initialValue);
-            source.Subscribe(x => property.Value = x);
-            return property;
-        }
     }
 
-    public class Subject<T> : ISubject<T>, IDisposable
+    public class Subject<T> : IObservable<T>
     {
         private readonly System.Reactive.Subjects.Subject<T> _subject = new System.Reactive.Subjects.Subject<T>();
 
-        public bool HasObservers => _subject.HasObservers;
         public void OnNext(T value) => _subject.OnNext(value);
-        public void OnError(Exception error) => _subject.OnError(error);
-        public void OnCompleted() => _subject.OnCompleted();
         public IDisposable Subscribe(IObserver<T> observer) => _subject.Subscribe(observer);
-        public void Dispose() => _subject.Dispose();
     }
 
     public static class Disposable
@@ -166,65 +131,31 @@ namespace UniRx
     }
 
     // Disposes its items together; an item added after Dispose is disposed at once.
-    public class CompositeDisposable : ICollection<IDisposable>, IDisposable
+    public class CompositeDisposable : IDisposable
     {
         private readonly List<IDisposable> _items = new List<IDisposable>();
-
-        public CompositeDisposable(params IDisposable[] items)
-        {
-            _items.AddRange(items);
-        }
-
-        public bool IsDisposed { get; private set; }
-        public int Count => _items.Count;
-        public bool IsReadOnly => false;
+        private bool _disposed;
 
         public void Add(IDisposable item)
         {
-            if (IsDisposed)
+            if (_disposed)
                 item.Dispose();
             else
                 _items.Add(item);
         }
 
-        public bool Remove(IDisposable item)
-        {
-            if (!_items.Remove(item))
-                return false;
-            item.Dispose();
-            return true;
-        }
-
-        public void Clear()
-        {
-            var items = _items.ToArray();
-            _items.Clear();
-            foreach (var item in items)
-                item.Dispose();
-        }
-
         public void Dispose()
         {
-            if (IsDisposed)
+            if (_disposed)
                 return;
-            IsDisposed = true;
-            Clear();
+            _disposed = true;
+            _items.ForEach(x => x.Dispose());
+            _items.Clear();
         }
-
-        public bool Contains(IDisposable item) => _items.Contains(item);
-        public void CopyTo(IDisposable[] array, int index) => _items.CopyTo(array, index);
-        public IEnumerator<IDisposable> GetEnumerator() => _items.ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public static class DisposableExtensions
     {
-        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
-        {
-            container.Add(disposable);
-            return disposable;
-        }
-
         // Disposed once the object (component or game object) is destroyed.
         public static T AddTo<T>(this T disposable, UnityEngine.Object owner) where T : IDisposable
         {

@@ -10,48 +10,25 @@ namespace UniRx
 {
     public enum FrameCountType
     {
-        Update,
-        FixedUpdate,
-        EndOfFrame
+        Update
     }
 
     // Runs actions on the frame loop: each EngineLoop.Ticked runs what was queued before it and is due
     // (by Time.time, or by Time.frameCount for frame schedules).
-    public class MainThreadScheduler : IScheduler
+    public class MainThreadScheduler
     {
-        private static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
-        private readonly bool _ignoreTimeScale;
         private readonly List<Item> _queue = new List<Item>();
         private long _count;
 
-        internal MainThreadScheduler(bool ignoreTimeScale)
+        internal MainThreadScheduler()
         {
-            _ignoreTimeScale = ignoreTimeScale;
         }
 
-        private double Clock => _ignoreTimeScale ? Time.unscaledTime : Time.time;
-        public DateTimeOffset Now => Epoch.AddSeconds(Clock);
-
         public IDisposable Schedule(Action action) => Enqueue(double.MinValue, 0, action);
-        public IDisposable Schedule(TimeSpan dueTime, Action action) => Enqueue(Clock + dueTime.TotalSeconds, 0, action);
+        public IDisposable Schedule(TimeSpan dueTime, Action action) => Enqueue(Time.time + dueTime.TotalSeconds, 0, action);
         public IDisposable ScheduleFrames(int frames, Action action) => Enqueue(double.MinValue, Time.frameCount + frames, action);
 
-        public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action) =>
-            Enqueue(double.MinValue, 0, () => action(this, state));
-
-        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action) =>
-            Enqueue(Clock + dueTime.TotalSeconds, 0, () => action(this, state));
-
-        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<IScheduler, TState, IDisposable> action) =>
-            Enqueue((dueTime - Epoch).TotalSeconds, 0, () => action(this, state));
-
-        private Item Enqueue(double due, int frame, Action action) => Enqueue(due, frame, () =>
-        {
-            action();
-            return null;
-        });
-
-        private Item Enqueue(double due, int frame, Func<IDisposable> run)
+        private Item Enqueue(double due, int frame, Action run)
         {
             lock (_queue)
             {
@@ -63,7 +40,7 @@ namespace UniRx
 
         internal void Drain()
         {
-            var now = Clock;
+            var now = Time.time;
             var frame = Time.frameCount;
             List<Item> ready;
             lock (_queue)
@@ -86,31 +63,22 @@ namespace UniRx
             public double Due;
             public int Frame;
             public long Order;
-            public Func<IDisposable> Run;
+            public Action Run;
             private bool _cancelled;
-            private IDisposable _inner;
 
             public void Invoke()
             {
                 if (!_cancelled)
-                    _inner = Run();
-                if (_cancelled)
-                    _inner?.Dispose();
+                    Run();
             }
 
-            public void Dispose()
-            {
-                _cancelled = true;
-                _inner?.Dispose();
-            }
+            public void Dispose() => _cancelled = true;
         }
     }
 
     public static class Scheduler
     {
-        public static readonly MainThreadScheduler MainThread = new MainThreadScheduler(false);
-        public static readonly MainThreadScheduler MainThreadIgnoreTimeScale = new MainThreadScheduler(true);
-        public static IScheduler Immediate => ImmediateScheduler.Instance;
+        public static readonly MainThreadScheduler MainThread = new MainThreadScheduler();
 
         internal static event Action Tick;
         private static bool _sweeping;
@@ -121,7 +89,6 @@ namespace UniRx
             {
                 Raise();
                 MainThread.Drain();
-                MainThreadIgnoreTimeScale.Drain();
                 // Objects destroyed at the end of this frame are noticed at the start of the next one.
                 EngineLoop.Post(Sweep);
             };
@@ -130,7 +97,6 @@ namespace UniRx
                 Sweep();
                 Tick = null;
                 MainThread.Clear();
-                MainThreadIgnoreTimeScale.Clear();
             };
         }
 
@@ -192,13 +158,9 @@ namespace UniRx
         public static IObservable<T> Return<T>(T value) => Rx.Return(value, ImmediateScheduler.Instance);
         public static IObservable<Unit> ReturnUnit() => Return(Unit.Default);
         public static IObservable<T> Empty<T>() => Rx.Empty<T>(ImmediateScheduler.Instance);
-        public static IObservable<T> Never<T>() => Rx.Never<T>();
         public static IObservable<T> Throw<T>(Exception error) => Rx.Throw<T>(error, ImmediateScheduler.Instance);
         public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => Rx.Create(subscribe);
         public static IObservable<T> Defer<T>(Func<IObservable<T>> factory) => Rx.Defer(factory);
-
-        public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, Scheduler.MainThread);
-        public static IObservable<long> Interval(TimeSpan period) => Rx.Interval(period, Scheduler.MainThread);
 
         public static IObservable<long> TimerFrame(int dueFrameCount = 1) => Rx.Create<long>(o => Scheduler.MainThread.ScheduleFrames(dueFrameCount, () =>
         {
@@ -206,7 +168,6 @@ namespace UniRx
             o.OnCompleted();
         }));
 
-        public static IObservable<long> EveryUpdate() => Scheduler.PerFrame<long>(null, o => () => o.OnNext(Time.frameCount));
         public static IObservable<Unit> NextFrame(FrameCountType frameCountType = FrameCountType.Update) => TimerFrame(1).AsUnitObservable();
         public static IObservable<bool> EveryApplicationPause() => FromEvent<bool>(h => EngineLoop.Paused += h, h => EngineLoop.Paused -= h);
 
@@ -217,19 +178,10 @@ namespace UniRx
             return Disposable.Create(() => removeHandler(handler));
         });
 
-        public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler) => Rx.Create<Unit>(o =>
-        {
-            Action handler = () => o.OnNext(Unit.Default);
-            addHandler(handler);
-            return Disposable.Create(() => removeHandler(handler));
-        });
-
         public static IObservable<T> Merge<T>(params IObservable<T>[] sources) => Rx.Merge(sources);
-        public static IObservable<T> Merge<T>(this IEnumerable<IObservable<T>> sources) => Rx.Merge(sources);
 
         // One Unit once every source has completed.
         public static IObservable<Unit> WhenAll(params IObservable<Unit>[] sources) => Rx.Merge(sources).AsSingleUnitObservable();
-        public static IObservable<Unit> WhenAll(this IEnumerable<IObservable<Unit>> sources) => WhenAll(sources.ToArray());
 
         // Operators (forwarded to System.Reactive)
 
@@ -242,31 +194,16 @@ namespace UniRx
             Rx.SelectMany(Rx.TakeLast(source, 1, ImmediateScheduler.Instance), selector);
 
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => Rx.Skip(source, count);
-        public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
-        public static IObservable<T> First<T>(this IObservable<T> source) => Rx.FirstAsync(source);
         public static IObservable<T> FirstOrDefault<T>(this IObservable<T> source) => Rx.FirstOrDefaultAsync(source);
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => Rx.Do(source, onNext);
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => Rx.Do(source, onNext, onError);
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => Rx.Do(source, onNext, onCompleted);
-
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) =>
-            Rx.Do(source, onNext, onError, onCompleted);
 
         public static IObservable<T> DoOnCompleted<T>(this IObservable<T> source, Action onCompleted) => Rx.Do(source, _ => { }, onCompleted);
         public static IObservable<T> DoOnError<T>(this IObservable<T> source, Action<Exception> onError) => Rx.Do(source, _ => { }, onError);
-
-        public static IObservable<T> DoOnSubscribe<T>(this IObservable<T> source, Action onSubscribe) => Rx.Defer(() =>
-        {
-            onSubscribe();
-            return source;
-        });
 
         public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> handler) where TException : Exception =>
             Rx.Catch(source, handler);
 
         public static IObservable<T> CatchIgnore<T>(this IObservable<T> source) => Rx.Catch(source, Empty<T>());
-        public static IObservable<T> Finally<T>(this IObservable<T> source, Action finallyAction) => Rx.Finally(source, finallyAction);
-        public static IObservable<T> Concat<T>(this IObservable<T> first, params IObservable<T>[] seconds) => Rx.Concat(new[] { first }.Concat(seconds));
 
         public static IObservable<TR> CombineLatest<T1, T2, TR>(this IObservable<T1> first, IObservable<T2> second, Func<T1, T2, TR> selector) =>
             Rx.CombineLatest(first, second, selector);
@@ -275,23 +212,30 @@ namespace UniRx
             Rx.CombineLatest(first, second, third, selector);
 
         public static IObservable<T> StartWith<T>(this IObservable<T> source, T value) => Rx.StartWith(source, ImmediateScheduler.Instance, value);
-        public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Rx.DistinctUntilChanged(source);
 
-        public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other) => Rx.TakeUntil(source, other);
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, UnityEngine.Object target) => Rx.TakeUntil(source, Scheduler.Destroyed(target));
         public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) => Rx.Select(source, _ => Unit.Default);
 
         // One Unit once the source has completed.
         public static IObservable<Unit> AsSingleUnitObservable<T>(this IObservable<T> source) => Rx.Aggregate(source, Unit.Default, (u, _) => u);
 
-        public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Rx.AsObservable(source);
-        public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => Rx.ObserveOn(source, Scheduler.MainThread);
-        public static IObservable<T> SubscribeOnMainThread<T>(this IObservable<T> source) => Rx.SubscribeOn(source, Scheduler.MainThread);
-
         // Frame-driven operators
 
-        public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => Delayed(source, a => Scheduler.MainThread.Schedule(dueTime, a));
-        public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount) => Delayed(source, a => Scheduler.MainThread.ScheduleFrames(frameCount, a));
+        public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Create<T>(o =>
+        {
+            var live = true;
+            Action<Action> schedule = a => Scheduler.MainThread.Schedule(dueTime, () =>
+            {
+                if (live)
+                    a();
+            });
+            var subscription = source.Subscribe(x => schedule(() => o.OnNext(x)), o.OnError, () => schedule(o.OnCompleted));
+            return Disposable.Create(() =>
+            {
+                live = false;
+                subscription.Dispose();
+            });
+        });
 
         // The last value of each frame, emitted at the end of that frame.
         public static IObservable<T> ThrottleOncePerFrame<T>(this IObservable<T> source) => Rx.Create<T>(o =>
@@ -319,25 +263,6 @@ namespace UniRx
             {
                 subscription.Dispose();
                 pending?.Dispose();
-            });
-        });
-
-        private static IObservable<T> Delayed<T>(IObservable<T> source, Func<Action, IDisposable> schedule) => Rx.Create<T>(o =>
-        {
-            var live = true;
-            var subscription = source.Subscribe(x => schedule(() =>
-            {
-                if (live)
-                    o.OnNext(x);
-            }), o.OnError, () => schedule(() =>
-            {
-                if (live)
-                    o.OnCompleted();
-            }));
-            return Disposable.Create(() =>
-            {
-                live = false;
-                subscription.Dispose();
             });
         });
     }

@@ -18,9 +18,6 @@ namespace UniRx.Triggers
                     o.OnNext(Unit.Default);
             });
 
-        public static IObservable<Unit> LateUpdateAsObservable(this Component component) => component.UpdateAsObservable();
-        public static IObservable<Unit> OnDestroyAsObservable(this Component component) => Scheduler.Destroyed(component);
-        public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject) => Scheduler.Destroyed(gameObject);
 
         // When the RectTransform's rect size changes (compared once a frame).
         public static IObservable<Unit> OnRectTransformDimensionsChangeAsObservable(this Component component) => Changes(component, () =>

@@ -67,23 +67,11 @@ namespace Vectrosity
     public class VectorObject3D : MonoBehaviour
     {
         public List<Vector3> Points { get; private set; } = new List<Vector3>();
-        public float Width { get; private set; }
-        public LineType LineType { get; private set; }
-        public Color32 Color { get; private set; }
-        public Texture2D Texture { get; private set; }
-        public float TextureScale { get; private set; }
-        public int DrawCount { get; private set; }
 
         public void SetVectorLine(VectorLine line)
         {
             Points = new List<Vector3>(line.points3);
-            Width = line.lineWidth;
-            LineType = line.lineType;
-            Color = line.color;
-            Texture = line.texture;
-            TextureScale = line.textureScale;
             GetComponent<Renderer>().material = line.material;
-            DrawCount++;
         }
     }
 }

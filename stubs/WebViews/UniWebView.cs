@@ -42,8 +42,6 @@ public class UniWebView : MonoBehaviour
 
     public string HTML { get; private set; }
     public bool Visible { get; private set; }
-    public bool ShowSpinnerWhenLoading { get; private set; } = true;
-    public Color BackgroundColor { get; private set; }
     public IReadOnlyList<string> EvaluatedScripts => _evaluatedScripts;
 
     public UniWebViewEdgeInsets insets
@@ -98,9 +96,14 @@ public class UniWebView : MonoBehaviour
         });
     }
 
-    public void SetShowSpinnerWhenLoading(bool show) => ShowSpinnerWhenLoading = show;
+    // Nothing is drawn: no spinner, no background.
+    public void SetShowSpinnerWhenLoading(bool show)
+    {
+    }
 
-    public void SetBackgroundColor(Color color) => BackgroundColor = color;
+    public void SetBackgroundColor(Color color)
+    {
+    }
 
     private void CompleteNextFrame() =>
         EngineLoop.Post(() =>

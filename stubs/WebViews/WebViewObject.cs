@@ -9,14 +9,11 @@ public class WebViewObject : MonoBehaviour
     public string Url { get; private set; }
     public string HTML { get; private set; }
     public bool Visible { get; private set; }
-    public string UserAgent { get; private set; }
-    public (int left, int top, int right, int bottom) Margins { get; private set; }
 
     public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null, Action<string> ld = null, bool enableWKWebView = false)
     {
         _onError = err;
         _onLoaded = ld;
-        UserAgent = ua;
         Log("init");
     }
 
@@ -44,7 +41,6 @@ public class WebViewObject : MonoBehaviour
 
     public void SetMargins(int left, int top, int right, int bottom)
     {
-        Margins = (left, top, right, bottom);
         Log($"margins {left},{top},{right},{bottom}");
     }
 

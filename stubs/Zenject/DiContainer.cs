@@ -1,6 +1,5 @@
 // Stand-in for Zenject (dependency injection): container, bindings, [Inject], installers and the scene run.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -8,7 +7,7 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter)]
+    [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field)]
     public class InjectAttribute : Attribute
     {
         public object Id { get; set; }
@@ -48,12 +47,10 @@ namespace Zenject
     public class Binding<TContract> : Binding
     {
         public Binding<TContract> WithId(object id) => Set(() => Id = id);
-        public Binding<TContract> To<TConcrete>() where TConcrete : TContract => To(typeof(TConcrete));
-        public Binding<TContract> To(Type concrete) => Set(() => Concrete = concrete);
+        public Binding<TContract> To<TConcrete>() where TConcrete : TContract => Set(() => Concrete = typeof(TConcrete));
         public Binding<TContract> ToSelf() => this;
         public Binding<TContract> FromInstance(TContract instance) => Set(() => (Instance, HasInstance) = (instance, true));
         public Binding<TContract> AsSingle(object id = null) => Set(() => (IsSingle, SingleId) = (true, id));
-        public Binding<TContract> AsTransient() => Set(() => IsSingle = false);
         public Binding<TContract> NonLazy() => Set(() => IsNonLazy = true);
         public Binding<TContract> WhenInjectedInto<T>() => Set(() => Condition = t => t != null && typeof(T).IsAssignableFrom(t));
         public Binding<TContract> WhenNotInjectedInto<T>() => Set(() => Condition = t => t == null || !typeof(T).IsAssignableFrom(t));
@@ -72,41 +69,32 @@ namespace Zenject
         private readonly Dictionary<(Type, object), object> _singles = new Dictionary<(Type, object), object>();
         internal readonly HashSet<object> Pending = new HashSet<object>();
 
-        public DiContainer ParentContainer { get; }
+        private readonly DiContainer _parent;
 
         public DiContainer(DiContainer parent = null)
         {
-            ParentContainer = parent;
+            _parent = parent;
             Bind<DiContainer>().FromInstance(this);
         }
 
-        public Binding<T> Bind<T>() => Add(new Binding<T>(), typeof(T));
-        public Binding<object> Bind(Type type) => Add(new Binding<object>(), type);
-
-        private Binding<T> Add<T>(Binding<T> binding, Type contract)
+        public Binding<T> Bind<T>()
         {
-            binding.Container = this;
-            binding.Contract = binding.Concrete = contract;
+            var binding = new Binding<T> { Container = this, Contract = typeof(T), Concrete = typeof(T) };
             _bindings.Add(binding);
             return binding;
         }
 
-        public T Resolve<T>() => (T) Resolve(typeof(T));
-        public object Resolve(Type type) => Get(type, null, false, null, null);
-        public T ResolveId<T>(object id) => (T) Get(typeof(T), id, false, null, null);
-        public T TryResolve<T>() where T : class => (T) Get(typeof(T), null, true, null, null);
-        public List<T> ResolveAll<T>() => Find(typeof(T), null, null, true).Select(b => (T) b.Container.Make(b)).ToList();
+        public T Resolve<T>() => ResolveId<T>(null);
+        public T ResolveId<T>(object id) => (T) Get(typeof(T), id, false, null);
 
-        public T Instantiate<T>(params object[] extraArgs) => (T) Instantiate(typeof(T), extraArgs);
-
-        public object Instantiate(Type type, params object[] extraArgs)
+        public object Instantiate(Type type)
         {
-            var obj = Construct(type, extraArgs);
-            Inject(obj, extraArgs);
+            var obj = Construct(type);
+            Inject(obj);
             return obj;
         }
 
-        public void Inject(object obj, params object[] extraArgs)
+        public void Inject(object obj)
         {
             var levels = new List<Type>();
             for (var t = obj.GetType(); t != null && t != typeof(object); t = t.BaseType)
@@ -114,15 +102,15 @@ namespace Zenject
             var into = obj.GetType();
             foreach (var t in levels)
                 foreach (var f in t.GetFields(Members))
-                    if (f.GetCustomAttribute<InjectAttribute>() is InjectAttribute a && Get(f.FieldType, a.Id, a.Optional, into, extraArgs) is object v)
+                    if (f.GetCustomAttribute<InjectAttribute>() is InjectAttribute a && Get(f.FieldType, a.Id, a.Optional, into) is object v)
                         f.SetValue(obj, v);
             foreach (var t in levels)
                 foreach (var p in t.GetProperties(Members))
-                    if (p.GetCustomAttribute<InjectAttribute>() is InjectAttribute a && Get(p.PropertyType, a.Id, a.Optional, into, extraArgs) is object v)
+                    if (p.GetCustomAttribute<InjectAttribute>() is InjectAttribute a && Get(p.PropertyType, a.Id, a.Optional, into) is object v)
                         p.SetValue(obj, v);
             foreach (var t in levels)
                 foreach (var m in t.GetMethods(Members).Where(m => m.IsDefined(typeof(InjectAttribute))))
-                    m.Invoke(obj, BindingFlags.DoNotWrapExceptions, null, Arguments(m, into, extraArgs), null);
+                    m.Invoke(obj, BindingFlags.DoNotWrapExceptions, null, Arguments(m, into), null);
         }
 
         public void InjectGameObject(GameObject gameObject)
@@ -131,7 +119,7 @@ namespace Zenject
                 Inject(behaviour);
         }
 
-        private object Construct(Type type, object[] extraArgs)
+        private object Construct(Type type)
         {
             var ctors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var ctor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute)))
@@ -139,48 +127,30 @@ namespace Zenject
                 ?? ctors.OrderBy(c => c.GetParameters().Length).FirstOrDefault();
             return ctor == null
                 ? Activator.CreateInstance(type)
-                : ctor.Invoke(BindingFlags.DoNotWrapExceptions, null, Arguments(ctor, type, extraArgs), null);
+                : ctor.Invoke(BindingFlags.DoNotWrapExceptions, null, Arguments(ctor, type), null);
         }
 
-        private object[] Arguments(MethodBase method, Type into, object[] extraArgs)
-        {
-            var extras = extraArgs?.ToList() ?? new List<object>();
-            return method.GetParameters().Select(p =>
+        private object[] Arguments(MethodBase method, Type into) =>
+            method.GetParameters().Select(p =>
             {
-                var extra = extras.FirstOrDefault(p.ParameterType.IsInstanceOfType);
-                if (extra != null)
-                {
-                    extras.Remove(extra);
-                    return extra;
-                }
-                var a = p.GetCustomAttribute<InjectAttribute>();
-                var value = Get(p.ParameterType, a?.Id, a?.Optional == true || p.HasDefaultValue, into, null);
+                var value = Get(p.ParameterType, null, p.HasDefaultValue, into);
                 return value ?? (p.HasDefaultValue ? p.DefaultValue : null);
             }).ToArray();
-        }
 
-        private object Get(Type type, object id, bool optional, Type into, object[] extraArgs)
+        private object Get(Type type, object id, bool optional, Type into)
         {
-            var extra = extraArgs?.FirstOrDefault(type.IsInstanceOfType);
-            if (extra != null)
-                return extra;
             var found = Find(type, id, into, false);
             if (found.Count == 1)
                 return found[0].Container.Make(found[0]);
             if (found.Count > 1)
                 throw new ZenjectException($"Found multiple bindings of '{type}'{Describe(id)} while injecting into '{into}'");
-            var element = ElementType(type);
-            if (element != null)
+            if (type.IsArray)
             {
-                var all = Find(element, id, into, true).Select(b => b.Container.Make(b)).ToList();
-                var array = Array.CreateInstance(element, all.Count);
+                var all = Find(type.GetElementType(), id, into, true).Select(b => b.Container.Make(b)).ToList();
+                var array = Array.CreateInstance(type.GetElementType(), all.Count);
                 for (var i = 0; i < all.Count; i++)
                     array.SetValue(all[i], i);
-                if (type.IsAssignableFrom(array.GetType()))
-                    return array;
-                var list = (IList) Activator.CreateInstance(type);
-                all.ForEach(x => list.Add(x));
-                return list;
+                return array;
             }
             if (optional)
                 return null;
@@ -189,24 +159,11 @@ namespace Zenject
 
         private static string Describe(object id) => id == null ? "" : $" with id '{id}'";
 
-        private static Type ElementType(Type type)
-        {
-            if (type.IsArray)
-                return type.GetElementType();
-            if (!type.IsGenericType)
-                return null;
-            var definition = type.GetGenericTypeDefinition();
-            return definition == typeof(List<>) || definition == typeof(IEnumerable<>) || definition == typeof(IList<>)
-                || definition == typeof(IReadOnlyList<>) || definition == typeof(IReadOnlyCollection<>) || definition == typeof(ICollection<>)
-                ? type.GetGenericArguments()[0]
-                : null;
-        }
-
         private List<Binding> Find(Type type, object id, Type into, bool all)
         {
             var found = _bindings.Where(b => b.Contract == type && Equals(b.Id, id) && b.Condition(into)).ToList();
-            if (ParentContainer != null && (all || found.Count == 0))
-                found.AddRange(ParentContainer.Find(type, id, into, all));
+            if (_parent != null && (all || found.Count == 0))
+                found.AddRange(_parent.Find(type, id, into, all));
             return found;
         }
 
@@ -223,7 +180,7 @@ namespace Zenject
             var key = (b.Concrete, b.SingleId);
             if (_singles.TryGetValue(key, out var single))
                 return single;
-            single = _singles[key] = Construct(b.Concrete, null);
+            single = _singles[key] = Construct(b.Concrete);
             Inject(single);
             return single;
         }
