@@ -17,16 +17,14 @@ using Object = UnityEngine.Object;
 public partial class Game
 {
     // Real time allowed for the start, or for a line, to settle (HTTP answers arrive asynchronously).
-    public float Timeout { get; set; } = 15;
+    public float Timeout { get; } = 15;
 
-    // Builds the loading scene, then runs frames until the first page is shown and navigation is over (then half a
-    // second more, as in Settle). False when that did not happen within Timeout.
+    // Builds the loading scene, then runs frames until the first page is shown and navigation is over. False when that
+    // did not happen within Timeout.
     public bool Start()
     {
         Build();
-        var started = RunUntil(() => NavigationControl != null && NavigationControl.View.Value != null && !IsBusy);
-        Wait(0.5f);
-        return started;
+        return RunUntil(() => NavigationControl != null && NavigationControl.View.Value != null && !IsBusy);
     }
 
     public void Step(int frames = 1)
@@ -65,33 +63,29 @@ public partial class Game
 
     public void Wait(float seconds) => Step((int)Math.Round(seconds * 60));
 
-    // A few frames, then more until no navigation control is navigating or loading; after a navigation, half a second
-    // more for what fades in once it is over.
-    public bool Settle(int frames = 3)
+    // A few frames, then more until no navigation control is navigating or loading.
+    private bool Settle(int frames)
     {
         Step(frames);
-        if (!IsBusy)
-            return true;
-        var settled = RunUntil(() => !IsBusy);
-        Wait(0.5f);
-        return settled;
+        return !IsBusy || RunUntil(() => !IsBusy);
     }
 
     public bool IsBusy => new[] { NavigationControl, ChronoNavigationControl }
         .Any(n => n != null && (n.IsNavigating.Value || n.IsLoading.Value));
 
-    // Frames until the condition holds, a millisecond apart so that asynchronous results can arrive.
+    // Frames until the condition holds, a millisecond apart so that asynchronous results can arrive, then half a second
+    // more for what fades in once a navigation is over. False when the condition did not hold within Timeout.
     private bool RunUntil(Func<bool> condition)
     {
         var watch = Stopwatch.StartNew();
-        while (!condition())
+        while (!condition() && watch.Elapsed.TotalSeconds <= Timeout)
         {
-            if (watch.Elapsed.TotalSeconds > Timeout)
-                return false;
             Thread.Sleep(1);
             Step();
         }
-        return true;
+        var held = condition();
+        Wait(0.5f);
+        return held;
     }
 
     // One input line; returns what it prints (empty when there is nothing to say).

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Silphid.Showzup;
 using TMPro;
-using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -12,16 +11,14 @@ using Zenject;
 
 public partial class Game
 {
-    public DiContainer LoadingContainer, MainContainer;
+    public DiContainer MainContainer;
     public LoadingController LoadingController;
-    public DeviceOrientationController DeviceOrientationController;
     public NavigationControl NavigationControl, ChronoNavigationControl;
     public NodeSystem NodeSystem;
     public UIController UIController;
     public Camera Camera;
     public Transform CameraTarget;
-    public RectTransform Canvas, Header;
-    public RectTransformInputDetection InputArea;
+    public RectTransform Header;
     public GoogleAnalytics GoogleAnalytics;
     public readonly List<GameObject> Roots = new List<GameObject>(); // the scenes' roots, in hierarchy order
 
@@ -36,12 +33,12 @@ public partial class Game
         var installer = root.AddComponent<MainInstaller>();
         var initialLoad = root.AddComponent<InitialLoad>();
         installer.LoadingController = LoadingController = root.AddComponent<LoadingController>();
-        installer.DeviceOrientationController = DeviceOrientationController = root.AddComponent<DeviceOrientationController>();
+        installer.DeviceOrientationController = root.AddComponent<DeviceOrientationController>();
         (initialLoad.SceneBuildIndex, initialLoad.Mode) = (1, LoadSceneMode.Additive);
         initialLoad.LoadingGroup = Stretch(Add<CanvasGroup>("LoadingGroup", root.transform));
         Placeholders.Fill(LoadingController);
-        LoadingContainer = Run(new[] { root }, null);
-        SceneManager.RegisterScene(1, () => MainContainer = Run(BuildMainScene(), LoadingContainer));
+        var loadingContainer = Run(new[] { root }, null);
+        SceneManager.RegisterScene(1, () => MainContainer = Run(BuildMainScene(), loadingContainer));
     }
 
     private GameObject[] BuildMainScene()
@@ -65,12 +62,12 @@ public partial class Game
         // One screen-space canvas: the input area over the whole screen, the navigation controls, the buttons, the header.
         var canvas = Root("Canvas", true);
         canvas.AddComponent<Canvas>();
-        Canvas = (RectTransform)canvas.transform;
-        InputArea = Stretch(Add<RectTransformInputDetection>("InputArea", Canvas));
-        ChronoNavigationControl = Stretch(Add<NavigationControl>("ChronoNavigationControl", Canvas));
-        NavigationControl = Stretch(Add<NavigationControl>("NavigationControl", Canvas));
-        UIController = BuildUI(Stretch(Add<UIController>("UI", Canvas)));
-        Header = Add<RectTransform>("Header", Canvas);
+        var canvasRect = (RectTransform)canvas.transform;
+        var inputArea = Stretch(Add<RectTransformInputDetection>("InputArea", canvasRect));
+        ChronoNavigationControl = Stretch(Add<NavigationControl>("ChronoNavigationControl", canvasRect));
+        NavigationControl = Stretch(Add<NavigationControl>("NavigationControl", canvasRect));
+        UIController = BuildUI(Stretch(Add<UIController>("UI", canvasRect)));
+        Header = Add<RectTransform>("Header", canvasRect);
         (Header.anchorMin, Header.anchorMax, Header.pivot, Header.sizeDelta) = (Vector2.up, Vector2.one, new Vector2(0.5f, 1), new Vector2(0, 100));
         Header.anchoredPosition = Vector2.zero;
 
@@ -82,9 +79,9 @@ public partial class Game
         (fader.Camera, fader.CameraTarget, fader.FadeGradator) = (Camera.transform, CameraTarget, g.Fade);
         (fader.Materials, fader.LineTransitionMaterial) = (new[] { m.Icon, m.TransitionIcon, m.ArtistText, m.CityGroupText, m.GenreGroupText, m.AssetIcon, line }, m.TransitionLine);
         var orbitInput = app.AddComponent<OrbitInputController>();
-        orbitInput.InputArea = InputArea;
+        orbitInput.InputArea = inputArea;
         var chrono = app.AddComponent<ChronoInputController>();
-        (chrono.InputArea, chrono.CameraTarget, chrono.Distance, chrono.DistanceContribution) = (InputArea, CameraTarget, 25, Vector3.back);
+        (chrono.InputArea, chrono.CameraTarget, chrono.Distance, chrono.DistanceContribution) = (inputArea, CameraTarget, 25, Vector3.back);
         (chrono.OffsetXContribution, chrono.OffsetYContribution) = (Vector3.right, Vector3.up);
         (chrono.ScrollContribution, chrono.RollContribution) = (new Vector2(0, 10), new Vector2(0, 5)); // in inches of drag
         chrono.enabled = false; // until its IsEnabled turns it on in Chrono mode
@@ -96,7 +93,7 @@ public partial class Game
         installer.OrbitCameraController = app.AddComponent<OrbitCameraController>();
         installer.OrbitCameraController.CameraTarget = CameraTarget;
         installer.NodeSelectionController = app.AddComponent<NodeSelectionController>();
-        installer.NodeSelectionController.InputArea = InputArea;
+        installer.NodeSelectionController.InputArea = inputArea;
         installer.TransitionResolver = app.AddComponent<TransitionResolver>();
         Array.ForEach(new Component[] { orbitInput, chrono, GoogleAnalytics }, Placeholders.Fill);
 

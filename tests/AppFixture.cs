@@ -12,8 +12,14 @@ using Xunit;
 
 public static class AppFixture
 {
-    public static readonly int Port = FreePort();
-    private static HttpListener _server = StartServer();
+    private static readonly int Port = FreePort();
+    private static HttpListener _server;
+
+    static AppFixture()
+    {
+        Environment.SetEnvironmentVariable("http_proxy", $"http://127.0.0.1:{Port}");
+        Environment.SetEnvironmentVariable("no_proxy", null);
+    }
 
     private static int FreePort()
     {
@@ -22,13 +28,6 @@ public static class AppFixture
         var port = ((IPEndPoint)socket.LocalEndpoint).Port;
         socket.Stop();
         return port;
-    }
-
-    private static HttpListener StartServer()
-    {
-        Environment.SetEnvironmentVariable("http_proxy", $"http://127.0.0.1:{Port}");
-        Environment.SetEnvironmentVariable("no_proxy", null);
-        return CmsServer.Start(Port, AppContext.BaseDirectory);
     }
 
     // A first start: new preferences (and so an empty download cache).
@@ -49,7 +48,7 @@ public static class AppFixture
 
     private static void SetServer(bool up)
     {
-        if (up == _server.IsListening)
+        if (up == (_server?.IsListening == true))
             return;
         if (up)
             _server = CmsServer.Start(Port, AppContext.BaseDirectory);

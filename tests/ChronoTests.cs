@@ -20,9 +20,9 @@ public class ChronoTests
 
     private static Vector3 CameraOf(Game game, string id) => game.MainContainer.ResolveId<ICamera>(id).Perspective.Value.Position;
 
-    private static string Months(Game game) => string.Join(" ", Object.FindObjectsOfType<ChronoMonth>().Select(m => m.Text.text));
-
     private static ChronoMonth[] MonthLabels() => Object.FindObjectsOfType<ChronoMonth>();
+
+    private static string Months() => string.Join(" ", MonthLabels().Select(m => m.Text.text));
 
     // The highlighted years: the year buttons whose text has the highlight colour.
     private static string Highlighted() => string.Join(" ", Object.FindObjectsOfType<ChronoYear>()
@@ -62,7 +62,7 @@ public class ChronoTests
         game.Execute("drag 0 200");
         game.Execute("wait 1");
         Assert.True(Date(game) > system.MinDate.AddMonths(2));
-        Assert.NotEqual("nov. déc. janv. févr. mars", Months(game));
+        Assert.NotEqual("nov. déc. janv. févr. mars", Months());
         Assert.True(Math.Abs(game.Camera.transform.position.y - before.y) > 5);
 
         // Back to City: artist nodes and the orbit camera return, the Chrono page and asset nodes go.
@@ -109,7 +109,7 @@ public class ChronoTests
         Assert.True(InputLayers.Navigation.IsEnabled.Value);
         Assert.True(Near(new DateTime(2018, 1, 1, 12, 0, 0), Date(game)));
         Assert.Equal("2018", Highlighted());
-        Assert.Equal("sept. oct. nov. déc. janv.", Months(game));
+        Assert.Equal("sept. oct. nov. déc. janv.", Months());
         Assert.Equal("", game.Execute("press 2019"));
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UniRx;
 using UnityEngine;
 using Vectrosity;
 using Xunit;
@@ -154,9 +153,8 @@ public class GalaxyTests
         game.Tap("Québec");
         Assert.True(game.IsBusy);
         game.Drag(new Vector2(300, 100));
-        Input.SetAxis("Mouse ScrollWheel", 1);
+        Input.SetAxis("Mouse ScrollWheel", 1); // for one frame
         game.Step();
-        Input.SetAxis("Mouse ScrollWheel", 0);
         Assert.True(game.IsBusy);
         game.Execute("wait 1");
         Assert.StartsWith("page: CityPage", game.Show());

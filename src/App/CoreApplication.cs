@@ -1,4 +1,3 @@
-using System;
 using Silphid.Sequencit;
 using Silphid.Showzup;
 using UnityEngine;
