@@ -18,7 +18,7 @@ public class TMP_TextInfo
     public TMP_MeshInfo[] meshInfo = { new TMP_MeshInfo { mesh = new Mesh() } };
 }
 
-public abstract class TMP_Text : MaskableGraphic
+public abstract class TMP_Text : Graphic
 {
     private Renderer _renderer;
 
@@ -34,7 +34,6 @@ public abstract class TMP_Text : MaskableGraphic
     protected virtual float Scale => 1;
 
     public void SetText(string text) => this.text = text;
-    public void SetText(string format, params object[] args) => text = string.Format(format, args);
 
     // Lays the text out as one quad centred on the transform: half a font size wide per character
     // of the longest line, one font size high per line.

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 
         public void AddListener(TAction call) => _listeners.Add(call);
         public void RemoveListener(TAction call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         protected TAction[] Listeners => _listeners.ToArray();
     }
 
@@ -43,6 +42,5 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public bool IsActive() => isActiveAndEnabled;
     }
 }

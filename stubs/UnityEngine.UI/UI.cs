@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI: graphics, buttons, toggles, sliders, scroll rects and the vertical/horizontal layout.
+// Stand-in for UnityEngine.UI: graphics, buttons, toggles, sliders, scroll rects and the vertical layout.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,50 +10,28 @@ namespace UnityEngine.UI;
 public abstract class Graphic : UIBehaviour
 {
     public Color color { get; set; } = Color.white;
-    public bool raycastTarget { get; set; } = true;
     public Material material { get; set; }
 }
 
-public abstract class MaskableGraphic : Graphic
+public class Image : Graphic
 {
-}
-
-public class Image : MaskableGraphic
-{
-    private float _fillAmount = 1;
-
     public Sprite sprite { get; set; }
-    public bool preserveAspect { get; set; }
-    public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
 }
 
 public class Selectable : UIBehaviour
 {
     public bool interactable { get; set; } = true;
 
-    // Interactable here and in every enclosing CanvasGroup (up to one that ignores its parents).
-    public bool IsInteractable()
-    {
-        for (var t = transform; interactable && t != null; t = t.parent)
-        {
-            var g = t.GetComponent<CanvasGroup>();
-            if (g != null && g.enabled && !g.interactable)
-                return false;
-            if (g != null && g.enabled && g.ignoreParentGroups)
-                break;
-        }
-        return interactable;
-    }
-
-    // What a tap needs: active, enabled, interactable and not behind a CanvasGroup that lets taps through.
+    // What a tap needs: active, enabled, interactable and not behind an enabled CanvasGroup that is not
+    // interactable or lets taps through.
     protected bool CanPress()
     {
-        if (!isActiveAndEnabled || !IsInteractable())
+        if (!isActiveAndEnabled || !interactable)
             return false;
         for (var t = transform; t != null; t = t.parent)
         {
             var g = t.GetComponent<CanvasGroup>();
-            if (g != null && g.enabled && !g.blocksRaycasts)
+            if (g != null && g.enabled && (!g.interactable || !g.blocksRaycasts))
                 return false;
         }
         return true;
@@ -158,13 +136,8 @@ public class ToggleGroup : UIBehaviour
                 t.Set(false);
     }
 
-    public void SetAllTogglesOff()
-    {
-        foreach (var t in toggles.ToArray())
-            t.Set(false);
-    }
+    public void SetAllTogglesOff() => NotifyToggleOn(null);
 
-    public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
     public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
 }
 
@@ -294,29 +267,16 @@ public class ScrollRect : UIBehaviour
 [Serializable]
 public class RectOffset
 {
-    public RectOffset()
-    {
-    }
-
-    public RectOffset(int left, int right, int top, int bottom)
-    {
-        (this.left, this.right, this.top, this.bottom) = (left, right, top, bottom);
-    }
-
     public int left { get; set; }
-    public int right { get; set; }
     public int top { get; set; }
     public int bottom { get; set; }
-    public int horizontal => left + right;
     public int vertical => top + bottom;
 }
 
 public class LayoutElement : UIBehaviour
 {
     public bool ignoreLayout { get; set; }
-    public float minWidth { get; set; } = -1;
     public float minHeight { get; set; } = -1;
-    public float preferredWidth { get; set; } = -1;
     public float preferredHeight { get; set; } = -1;
 }
 
@@ -326,56 +286,44 @@ public abstract class LayoutGroup : UIBehaviour
 }
 
 // Each frame, stacks the active children (those not ignoring layout) from the top left corner inside
-// the padding, sizing each along the axis to its preferred size: a LayoutElement's preferred or min
-// size, else a nested layout group's, else the child's own size.
-public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+// the padding, sizing each one's height to its preferred height: a LayoutElement's preferred or min
+// height, else a nested layout group's, else the child's own height.
+public class VerticalLayoutGroup : LayoutGroup
 {
     public float spacing { get; set; }
-
-    protected abstract int Axis { get; }
 
     private IEnumerable<RectTransform> Children => transform.Cast<Transform>().OfType<RectTransform>()
         .Where(c => c.gameObject.activeSelf && c.GetComponent<LayoutElement>()?.ignoreLayout != true);
 
-    public float GetPreferredSize(int axis)
+    private float PreferredHeight
     {
-        var sizes = Children.Select(c => Preferred(c, axis)).ToList();
-        var content = axis == Axis ? sizes.Sum() + spacing * Math.Max(0, sizes.Count - 1) : sizes.DefaultIfEmpty(0).Max();
-        return content + (axis == 0 ? padding.horizontal : padding.vertical);
+        get
+        {
+            var heights = Children.Select(Preferred).ToList();
+            return heights.Sum() + spacing * Math.Max(0, heights.Count - 1) + padding.vertical;
+        }
     }
 
-    private static float Preferred(RectTransform t, int axis)
+    private static float Preferred(RectTransform t)
     {
         var e = t.GetComponent<LayoutElement>();
-        var size = e == null || !e.enabled ? -1 : Mathf.Max(axis == 0 ? e.preferredWidth : e.preferredHeight, axis == 0 ? e.minWidth : e.minHeight);
-        if (size >= 0)
-            return size;
-        var g = t.GetComponent<HorizontalOrVerticalLayoutGroup>();
-        return g != null && g.enabled ? g.GetPreferredSize(axis) : axis == 0 ? t.rect.width : t.rect.height;
+        var height = e == null || !e.enabled ? -1 : Mathf.Max(e.preferredHeight, e.minHeight);
+        if (height >= 0)
+            return height;
+        var g = t.GetComponent<VerticalLayoutGroup>();
+        return g != null && g.enabled ? g.PreferredHeight : t.rect.height;
     }
 
     private void LateUpdate()
     {
-        float offset = Axis == 0 ? padding.left : padding.top;
+        float y = padding.top;
         foreach (var c in Children.ToList())
         {
-            var size = Preferred(c, Axis);
-            var s = c.sizeDelta;
+            var height = Preferred(c);
             c.anchorMin = c.anchorMax = new Vector2(0, 1);
-            c.sizeDelta = Axis == 0 ? new Vector2(size, s.y) : new Vector2(s.x, size);
-            float x = Axis == 0 ? offset : padding.left, y = Axis == 1 ? offset : padding.top;
-            c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, -y - c.sizeDelta.y * (1 - c.pivot.y));
-            offset += size + spacing;
+            c.sizeDelta = new Vector2(c.sizeDelta.x, height);
+            c.anchoredPosition = new Vector2(padding.left + c.sizeDelta.x * c.pivot.x, -y - height * (1 - c.pivot.y));
+            y += height + spacing;
         }
     }
-}
-
-public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-{
-    protected override int Axis => 1;
-}
-
-public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-{
-    protected override int Axis => 0;
 }

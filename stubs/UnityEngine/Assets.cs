@@ -72,7 +72,6 @@ public class Sprite : Object
 
 public class TextAsset : Object
 {
-    public TextAsset(string text) => bytes = Encoding.UTF8.GetBytes(text);
     internal TextAsset(byte[] bytes) => this.bytes = bytes;
     public byte[] bytes { get; }
     public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
@@ -84,7 +83,7 @@ public class Shader : Object
     public static Shader Find(string name) => new Shader { name = name };
 }
 
-// Keeps the properties set by name; color and mainTexture are "_Color" and "_MainTex".
+// Keeps the properties set by name; color is "_Color".
 public class Material : Object
 {
     private readonly Dictionary<string, object> _values = new Dictionary<string, object> { ["_Color"] = Color.white };
@@ -99,13 +98,10 @@ public class Material : Object
 
     public Shader shader { get; set; }
     public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-    public Texture mainTexture { get => Get<Texture>("_MainTex"); set => _values["_MainTex"] = value; }
     public void SetColor(string name, Color value) => _values[name] = value;
     public Color GetColor(string name) => Get<Color>(name);
     public void SetFloat(string name, float value) => _values[name] = value;
-    public float GetFloat(string name) => Get<float>(name);
     public void SetVector(string name, Vector4 value) => _values[name] = value;
-    public Vector4 GetVector(string name) => Get<Vector4>(name);
     private T Get<T>(string name) => _values.TryGetValue(name, out var v) && v is T t ? t : default;
 }
 
@@ -114,7 +110,6 @@ public class Mesh : Object
     private Vector3[] _vertices = new Vector3[0];
 
     public Vector2[] uv { get; set; } = new Vector2[0];
-    public Color[] colors { get; set; } = new Color[0];
     public int[] triangles { get; set; } = new int[0];
     public Bounds bounds { get; set; }
 
@@ -178,15 +173,9 @@ public class MeshRenderer : Renderer
 {
 }
 
-public enum RenderMode
-{
-    ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
-}
-
 [RequireComponent(typeof(RectTransform))]
 public class Canvas : Behaviour
 {
-    public RenderMode renderMode { get; set; }
     public float scaleFactor { get; set; } = 1f;
 }
 
@@ -195,5 +184,4 @@ public class CanvasGroup : Behaviour
     public float alpha { get; set; } = 1f;
     public bool interactable { get; set; } = true;
     public bool blocksRaycasts { get; set; } = true;
-    public bool ignoreParentGroups { get; set; }
 }

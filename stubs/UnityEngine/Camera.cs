@@ -5,13 +5,9 @@ namespace UnityEngine;
 
 public class Camera : Behaviour
 {
-    private float? _aspect;
-
     public float fieldOfView { get; set; } = 60;
     public float nearClipPlane { get; set; } = 0.3f;
-    public float farClipPlane { get; set; } = 1000;
-    public int cullingMask { get; set; } = -1;
-    public float aspect { get => _aspect ?? (float)Screen.width / Screen.height; set => _aspect = value; }
+    public float aspect => (float)Screen.width / Screen.height;
     public int pixelWidth => Screen.width;
     public int pixelHeight => Screen.height;
 
@@ -53,6 +49,5 @@ public class Camera : Behaviour
     public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z);
     public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
     public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-    public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
     public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
 }

@@ -46,7 +46,7 @@ public static class EngineLoop
         foreach (var b in behaviours) if (b.isOn && b.started) b.Call("LateUpdate");
         foreach (var r in all.SelectMany(g => g.components.OfType<Renderer>()).Where(r => r.isVisible != r.wasVisible).ToArray())
             r.gameObject.Send((r.wasVisible = !r.wasVisible) ? "OnBecameVisible" : "OnBecameInvisible");
-        Raise(Ticked);
+        Raise(Ticked, a => a());
         while (Doomed.Count > 0)
         {
             var doomed = Doomed.ToArray();
@@ -60,7 +60,7 @@ public static class EngineLoop
     public static void Pause(bool paused)
     {
         foreach (var g in GameObject.Live.ToArray()) g.Send("OnApplicationPause", paused);
-        foreach (var a in Paused?.GetInvocationList() ?? new Delegate[0]) Safe(() => ((Action<bool>)a)(paused));
+        Raise(Paused, a => a(paused));
     }
 
     // As at process start (PlayerPrefs.Folder stays as set).
@@ -75,14 +75,14 @@ public static class EngineLoop
         Input.Reset();
         Screen.Reset();
         PlayerPrefs.Reset();
-        Application.platform = RuntimePlatform.LinuxPlayer;
         SceneManager.Reset();
-        Raise(Resetting);
+        Raise(Resetting, a => a());
     }
 
-    private static void Raise(Action e)
+    // Each listener on its own, so that one that throws does not stop the others.
+    private static void Raise<T>(T e, Action<T> call) where T : Delegate
     {
-        foreach (var a in e?.GetInvocationList() ?? new Delegate[0]) Safe((Action)a);
+        foreach (T a in e?.GetInvocationList() ?? new Delegate[0]) Safe(() => call(a));
     }
 
     private static void Safe(Action action)
@@ -102,29 +102,25 @@ public static class EngineLoop
 public static class Time
 {
     private const float Frame = 1f / 60f;
-    private static double _time, _unscaledTime;
+    private static double _time;
 
-    public static float timeScale { get; set; } = 1f;
-    public static float deltaTime => Frame * timeScale;
-    public static float unscaledDeltaTime => Frame;
+    public static float deltaTime => Frame;
     public static float time => (float)_time;
-    public static float unscaledTime => (float)_unscaledTime;
-    public static float realtimeSinceStartup => (float)_unscaledTime;
+    public static float realtimeSinceStartup => (float)_time;
     public static int frameCount { get; private set; }
 
     internal static void Advance()
     {
         frameCount++;
-        _time += deltaTime;
-        _unscaledTime += Frame;
+        _time += Frame;
     }
 
-    internal static void Reset() => (frameCount, _time, _unscaledTime, timeScale) = (0, 0, 0, 1f);
+    internal static void Reset() => (frameCount, _time) = (0, 0);
 }
 
 public enum LogType
 {
-    Error, Assert, Warning, Log, Exception
+    Error, Warning, Log, Exception
 }
 
 // Log to standard output, the rest to standard error; Logged lets tests watch.
@@ -136,11 +132,6 @@ public static class Debug
     public static void LogWarning(object message, Object context = null) => Write(LogType.Warning, message);
     public static void LogError(object message, Object context = null) => Write(LogType.Error, message);
     public static void LogException(Exception exception, Object context = null) => Write(LogType.Exception, exception);
-
-    public static void Assert(bool condition, object message = null)
-    {
-        if (!condition) Write(LogType.Assert, message ?? "Assertion failed");
-    }
 
     private static void Write(LogType type, object message)
     {

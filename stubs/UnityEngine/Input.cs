@@ -10,11 +10,6 @@ public enum KeyCode
     None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32
 }
 
-public enum TouchPhase
-{
-    Began, Moved, Stationary, Ended, Canceled
-}
-
 public enum DeviceOrientation
 {
     Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown
@@ -27,19 +22,16 @@ public enum ScreenOrientation
 
 public struct Touch
 {
-    public int fingerId { get; set; }
     public Vector2 position { get; set; }
-    public Vector2 deltaPosition { get; set; }
-    public TouchPhase phase { get; set; }
 }
 
 // Held state lasts until changed; Down/Up edges and axes last one frame.
 public static class Input
 {
     private static readonly bool[] Held = new bool[3], Down = new bool[3], Up = new bool[3];
-    private static readonly HashSet<KeyCode> Keys = new(), KeysDown = new(), KeysUp = new();
+    private static readonly HashSet<KeyCode> Keys = new(), KeysUp = new();
     private static readonly Dictionary<string, float> Axes = new();
-    private static Touch[] _touches = new Touch[0];
+    private static readonly Touch[] _touches = new Touch[0];
 
     public static Vector3 mousePosition { get; set; }
     public static DeviceOrientation deviceOrientation { get; set; }
@@ -49,8 +41,6 @@ public static class Input
     public static bool GetMouseButton(int button) => Held[button];
     public static bool GetMouseButtonDown(int button) => Down[button];
     public static bool GetMouseButtonUp(int button) => Up[button];
-    public static bool GetKey(KeyCode key) => Keys.Contains(key);
-    public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);
     public static bool GetKeyUp(KeyCode key) => KeysUp.Contains(key);
     public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out var v) ? v : 0f;
 
@@ -66,21 +56,19 @@ public static class Input
         Held[button] = down;
     }
 
-    public static void SetKey(KeyCode key, bool down)
+    public static void SetKeyDown(KeyCode key) => Keys.Add(key);
+
+    public static void SetKeyUp(KeyCode key)
     {
-        if (down ? Keys.Add(key) : Keys.Remove(key)) (down ? KeysDown : KeysUp).Add(key);
+        if (Keys.Remove(key)) KeysUp.Add(key);
     }
 
-    public static void SetKeyDown(KeyCode key) => SetKey(key, true);
-    public static void SetKeyUp(KeyCode key) => SetKey(key, false);
     public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
-    public static void SetTouches(params Touch[] touches) => _touches = touches.ToArray();
 
     internal static void EndFrame()
     {
         Array.Clear(Down);
         Array.Clear(Up);
-        KeysDown.Clear();
         KeysUp.Clear();
         Axes.Clear();
     }
@@ -90,7 +78,7 @@ public static class Input
         EndFrame();
         Array.Clear(Held);
         Keys.Clear();
-        (_touches, mousePosition, deviceOrientation) = (new Touch[0], default, DeviceOrientation.Unknown);
+        (mousePosition, deviceOrientation) = (default, DeviceOrientation.Unknown);
     }
 }
 

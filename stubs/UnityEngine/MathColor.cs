@@ -23,12 +23,9 @@ public static class Mathf
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
-    public static int Max(int a, int b) => a > b ? a : b;
     public static float Sign(float f) => f >= 0 ? 1 : -1;
-    public static float Round(float f) => M.Round(f);
     public static float Floor(float f) => M.Floor(f);
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0, 1);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
@@ -70,9 +67,5 @@ public struct Color32
         this.b = b;
         this.a = a;
     }
-
-    static byte B(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255);
-    public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
 }

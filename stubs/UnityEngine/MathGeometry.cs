@@ -22,8 +22,6 @@ public struct Rect
     public Vector2 center => new Vector2(x + width / 2, y + height / 2);
     public Vector2 min => new Vector2(xMin, yMin);
     public Vector2 max => new Vector2(xMax, yMax);
-
-    public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
     public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
 }
 

@@ -30,9 +30,6 @@ public struct Quaternion
         return v + t * q.w + Vector3.Cross(u, t);
     }
 
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
     public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
@@ -87,8 +84,6 @@ public struct Quaternion
         var d = Mathf.Repeat(radians * Mathf.Rad2Deg, 360);
         return d >= 359.9999f ? 0 : d;
     }
-
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
     {

@@ -41,12 +41,6 @@ public class Object
         if (!(obj is null)) EngineLoop.Doomed.Add(obj);
     }
 
-    public static void DestroyImmediate(Object obj)
-    {
-        Kill(obj);
-        GameObject.Live.RemoveAll(g => g.destroyed);
-    }
-
     internal static void Kill(Object obj)
     {
         if (obj is GameObject go) go.Kill();
@@ -62,9 +56,6 @@ public class Object
     public static T[] FindObjectsOfType<T>() where T : Object =>
         GameObject.Live.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
-    public static Object Instantiate(Object original) => Clone(original, null);
-    public static Object Instantiate(Object original, Transform parent) => Clone(original, parent);
-    public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
     // Copies the tree and the serialized fields, remapping references into the tree, then parents (and awakes) the copy.
@@ -93,14 +84,24 @@ public class Object
         return copy;
     }
 
-    // As the engine serializes: public or [SerializeField] fields of scripts, all of the stand-ins', not readonly or [NonSerialized].
+    // The fields of o's classes below Component that are neither readonly nor [NonSerialized]; of a script's, the engine
+    // serializes those that are public or [SerializeField].
+    internal static IEnumerable<FieldInfo> Fields(object o)
+    {
+        for (var t = o.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)))
+                    yield return f;
+    }
+
+    internal static bool Serialized(FieldInfo f) => f.IsPublic || f.IsDefined(typeof(SerializeField));
+
+    // As the engine serializes, and all of the stand-ins' fields.
     private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
     {
-        for (var t = source.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (t.Assembly == typeof(Object).Assembly || f.IsPublic
-                    || f.IsDefined(typeof(SerializeField))) && Copy(f.GetValue(source), map, out var value))
-                    f.SetValue(target, value);
+        foreach (var f in Fields(source))
+            if ((f.DeclaringType.Assembly == typeof(Object).Assembly || Serialized(f)) && Copy(f.GetValue(source), map, out var value))
+                f.SetValue(target, value);
     }
 
     // Other values than these are not copied (the new component keeps what its constructor gave).

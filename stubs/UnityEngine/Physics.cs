@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine physics queries: Physics.Raycast against sphere and box colliders, LayerMask.
-using System;
-using System.Linq;
-
+// Stand-in for UnityEngine physics queries: Physics.Raycast against sphere and box colliders.
 namespace UnityEngine;
 
 public abstract class Collider : Component
@@ -82,9 +79,6 @@ public static class Physics
     // Every layer but "Ignore Raycast" (2).
     public const int DefaultRaycastLayers = ~4;
 
-    public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-        Raycast(ray, out _, maxDistance, layerMask);
-
     // Enabled colliders of active objects on the mask's layers; the nearest hit wins.
     public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
     {
@@ -96,23 +90,4 @@ public static class Physics
                 (hit, found) = (h, true);
         return found;
     }
-}
-
-public struct LayerMask
-{
-    // Layer names by index; the host may name more.
-    public static readonly string[] Names = new string[32];
-
-    static LayerMask()
-    {
-        (Names[0], Names[1], Names[2], Names[4], Names[5]) = ("Default", "TransparentFX", "Ignore Raycast", "Water", "UI");
-    }
-
-    public int value { get; set; }
-
-    public static implicit operator int(LayerMask m) => m.value;
-    public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-    public static int NameToLayer(string name) => Array.IndexOf(Names, name);
-    public static string LayerToName(int layer) => Names[layer] ?? "";
-    public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
 }

@@ -1,15 +1,12 @@
 // Stand-in for the engine's prefabs (UnityEngine): a component whose serialized fields get blank placeholder children.
 using System;
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine;
 
 public static class Placeholders
 {
     private const int MaxDepth = 3;
-
-    public static T Create<T>(string name = null, Transform parent = null) where T : Component => (T)Create(typeof(T), name, parent);
 
     public static Component Create(Type componentType, string name = null, Transform parent = null) => Create(componentType, name, parent, 0);
 
@@ -37,30 +34,27 @@ public static class Placeholders
     // white, arrays and lists are made empty, [Serializable] classes of the scripts are made and filled in turn.
     private static void Fill(object o, Transform owner, int depth, int nesting)
     {
-        for (var t = o.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                var type = f.FieldType;
-                var value = f.GetValue(o);
-                if (t.Namespace?.StartsWith("UnityEngine") == true || t.Namespace?.StartsWith("TMPro") == true || f.IsInitOnly
-                    || f.IsDefined(typeof(NonSerializedAttribute)) || !f.IsPublic && !f.IsDefined(typeof(SerializeField)) || value != null && !type.IsValueType)
-                    continue;
-                if (type == typeof(GameObject))
-                    value = Create(typeof(Transform), f.Name, owner, depth + 1).gameObject;
-                else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
-                    value = Create(type, f.Name, owner, depth + 1);
-                else if (type == typeof(Color) && (Color)value == default(Color))
-                    value = Color.white; // a colour the prefab would set: visible, as a blank Graphic's
-                else if (type.IsArray)
-                    value = Array.CreateInstance(type.GetElementType(), 0);
-                else if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-                    value = Activator.CreateInstance(type);
-                else if (type.IsDefined(typeof(SerializableAttribute), false) && (type.Assembly != typeof(Object).Assembly || !type.IsValueType)
-                    && type.Assembly != typeof(object).Assembly && nesting < 2 && (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null))
-                    Fill(value = value ?? Activator.CreateInstance(type), owner, depth, nesting + 1);
-                else
-                    continue;
-                f.SetValue(o, value);
-            }
+        foreach (var f in Object.Fields(o))
+        {
+            var (type, value, ns) = (f.FieldType, f.GetValue(o), f.DeclaringType.Namespace);
+            if (ns?.StartsWith("UnityEngine") == true || ns?.StartsWith("TMPro") == true || !Object.Serialized(f) || value != null && !type.IsValueType)
+                continue;
+            if (type == typeof(GameObject))
+                value = Create(typeof(Transform), f.Name, owner, depth + 1).gameObject;
+            else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+                value = Create(type, f.Name, owner, depth + 1);
+            else if (type == typeof(Color) && (Color)value == default(Color))
+                value = Color.white; // a colour the prefab would set: visible, as a blank Graphic's
+            else if (type.IsArray)
+                value = Array.CreateInstance(type.GetElementType(), 0);
+            else if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                value = Activator.CreateInstance(type);
+            else if (type.IsDefined(typeof(SerializableAttribute), false) && (type.Assembly != typeof(Object).Assembly || !type.IsValueType)
+                && type.Assembly != typeof(object).Assembly && nesting < 2 && (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null))
+                Fill(value = value ?? Activator.CreateInstance(type), owner, depth, nesting + 1);
+            else
+                continue;
+            f.SetValue(o, value);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): PlayerPrefs (a JSON file), Application paths and platform, WWW, AsyncOperation.
+// Stand-in for the Unity engine (UnityEngine): PlayerPrefs (a JSON file), Application paths, WWW, AsyncOperation.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,14 +35,8 @@ public static class PlayerPrefs
     }
 
     public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-    public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     public static void SetInt(string key, int value) => Data[key] = value;
     public static void SetFloat(string key, float value) => Data[key] = value;
-    public static void SetString(string key, string value) => Data[key] = value;
-    public static bool HasKey(string key) => Data.ContainsKey(key);
-    public static void DeleteKey(string key) => Data.Remove(key);
-    public static void DeleteAll() => Data.Clear();
 
     public static void Save()
     {
@@ -53,18 +47,10 @@ public static class PlayerPrefs
     internal static void Reset() => _data = null;
 }
 
-public enum RuntimePlatform
-{
-    OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
-}
-
 public static class Application
 {
-    public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-    public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
     public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
     public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(PlayerPrefs.Folder, "Persistent")).FullName;
-    public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 }
 
 public class WWW
@@ -75,5 +61,4 @@ public class WWW
 public class AsyncOperation
 {
     public bool isDone { get; internal set; }
-    public float progress => isDone ? 1f : 0f;
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Transform hierarchy (local and world space) and RectTransform.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,9 +18,7 @@ public class Transform : Component, IEnumerable
 
     public Vector3 localPosition { get => lp; set => lp = value; }
     public Quaternion localRotation { get => lr; set => lr = value; }
-    public Vector3 localScale { get => ls; set => ls = value; }
-    public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
-    public Transform parent { get => p; set => SetParent(value); }
+    public Transform parent { get => p; set => SetParent(value, true); }
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -38,26 +35,20 @@ public class Transform : Component, IEnumerable
         set => lr = p is null ? value : Quaternion.Inverse(p.rotation) * value;
     }
 
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-    public Vector3 lossyScale => p is null ? ls : Scale(p.lossyScale, ls, false);
-    public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+    public Vector3 lossyScale => p is null ? ls : Vector3.Scale(p.lossyScale, ls);
     public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
 
     public Vector3 TransformPoint(Vector3 point)
     {
-        point = lp + lr * Scale(ls, point, false);
+        point = lp + lr * Vector3.Scale(ls, point);
         return p is null ? point : p.TransformPoint(point);
     }
 
     public Vector3 InverseTransformPoint(Vector3 point) =>
-        Scale(Quaternion.Inverse(lr) * ((p is null ? point : p.InverseTransformPoint(point)) - lp), ls, true);
+        Divide(Quaternion.Inverse(lr) * ((p is null ? point : p.InverseTransformPoint(point)) - lp), ls);
 
-    private static Vector3 Scale(Vector3 a, Vector3 b, bool divide) => divide
-        ? new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z)
-        : new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-    public void SetParent(Transform parent) => SetParent(parent, true);
+    private static Vector3 Divide(Vector3 a, Vector3 b) =>
+        new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
     public void SetParent(Transform parent, bool worldPositionStays)
     {
@@ -69,7 +60,7 @@ public class Transform : Component, IEnumerable
         {
             position = pos;
             rotation = rot;
-            ls = Scale(scale, p is null ? Vector3.one : p.lossyScale, true);
+            ls = Divide(scale, p is null ? Vector3.one : p.lossyScale);
         }
         gameObject.Refresh();
     }
@@ -78,16 +69,6 @@ public class Transform : Component, IEnumerable
     {
         p = parent;
         parent.children.Add(this);
-    }
-
-    public int GetSiblingIndex() => p?.children.IndexOf(this) ?? 0;
-    public void SetAsFirstSibling() => SetSiblingIndex(0);
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-    public void SetSiblingIndex(int index)
-    {
-        p?.children.Remove(this);
-        p?.children.Insert(Math.Max(0, Math.Min(index, p.children.Count)), this);
     }
 
     // A direct child by name, or a path of names ("a/b").
@@ -99,10 +80,7 @@ public class Transform : Component, IEnumerable
         return t;
     }
 
-    public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-    public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
-    public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
 
     internal virtual void CopyLocal(Transform source) => (lp, lr, ls) = (source.lp, source.lr, source.ls);
 
