@@ -52,16 +52,17 @@ public class GalaxyTests
         Assert.Equal(ui.DefaultLabelColor, ui.CityButtonLabel.color);
         Assert.Equal(ui.DefaultLabelColor, ui.ChronoButtonLabel.color);
 
-        // Origin gathers every node at the centre, with no group label; another mode's toggle brings its layout back.
+        // Origin gathers every node at the centre, with no group label; the toggle still on brings its layout back.
         game.Execute("press OriginButton");
         game.Execute("wait 2");
         Assert.Equal(Mode.Origin, system.CurrentMode.Value);
         Assert.Equal(Vector3.zero, alma.transform.localPosition);
         Assert.DoesNotContain("Rock", game.Show());
-        Assert.Equal("", game.Execute("press CityButton"));
+        Assert.Equal("", game.Execute("press GenreButton"));
         game.Execute("wait 2");
-        Assert.Equal(Mode.City, system.CurrentMode.Value);
-        Assert.Contains("Québec", game.Show());
+        Assert.Equal(Mode.Genre, system.CurrentMode.Value);
+        Assert.Contains("NameText: Rock", game.Show());
+        Assert.Equal(ui.SelectedLabelColor, ui.GenreButtonLabel.color);
     }
 
     [Fact]

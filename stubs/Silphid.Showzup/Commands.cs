@@ -23,7 +23,8 @@ namespace UniRx
             });
         }
 
-        // Interactable while canExecute's latest value is true; every change of isOn (also by its group) runs execute.
+        // Interactable while canExecute's latest value is true; each onValueChanged (a change of isOn, also by its
+        // group, or a press on a toggle that stays on) runs execute.
         public static IDisposable BindTo(this Toggle toggle, IObservable<bool> canExecute, Action<bool> execute)
         {
             UnityAction<bool> onChanged = x => execute(x);

@@ -102,12 +102,16 @@ public class Toggle : Selectable
         onValueChanged.Invoke(value);
     }
 
-    // The host's tap: flips isOn, except a toggle already on in a group that does not allow switching off.
+    // The host's tap: flips isOn, except a toggle already on in a group that does not allow switching off: as the
+    // engine's, it stays on and reports on again.
     public bool Press()
     {
-        if (!CanPress() || _isOn && _group != null && !_group.allowSwitchOff)
+        if (!CanPress())
             return false;
-        isOn = !isOn;
+        if (_isOn && _group != null && !_group.allowSwitchOff)
+            onValueChanged.Invoke(true);
+        else
+            isOn = !isOn;
         return true;
     }
 
