@@ -81,9 +81,11 @@ public partial class Game
         var orbitInput = app.AddComponent<OrbitInputController>();
         orbitInput.InputArea = inputArea;
         var chrono = app.AddComponent<ChronoInputController>();
-        (chrono.InputArea, chrono.CameraTarget, chrono.Distance, chrono.DistanceContribution) = (inputArea, CameraTarget, 25, Vector3.back);
-        (chrono.OffsetXContribution, chrono.OffsetYContribution) = (Vector3.right, Vector3.up);
-        (chrono.ScrollContribution, chrono.RollContribution) = (new Vector2(0, 10), new Vector2(0, 5)); // in inches of drag
+        // In landscape the current date sits right of the centre, the four months before it to its left; a horizontal drag
+        // scrolls the date, the timeline following the pointer, and a vertical one rolls the view around the timeline.
+        (chrono.InputArea, chrono.CameraTarget, chrono.Distance, chrono.DistanceContribution) = (inputArea, CameraTarget, 70, Vector3.back);
+        (chrono.Offset, chrono.OffsetXContribution, chrono.OffsetYContribution) = (new Vector2(-18, 0), Vector3.right, Vector3.up);
+        (chrono.ScrollContribution, chrono.RollContribution) = (new Vector2(-5, 0), new Vector2(0, -5)); // in inches of drag
         chrono.enabled = false; // until its IsEnabled turns it on in Chrono mode
         GoogleAnalytics = app.AddComponent<GoogleAnalytics>();
         app.AddComponent<PlayerPrefSaveOnPause>();

@@ -57,12 +57,16 @@ public class ChronoTests
         Assert.Equal("2017", Highlighted());
         Assert.Contains("nov.\nMonthTemplate(Clone): déc.\nMonthTemplate(Clone): janv.\nMonthTemplate(Clone): févr.\nMonthTemplate(Clone): mars\n", game.Show());
 
-        // A drag up scrolls to later dates and rolls the view about the timeline.
+        // A drag to the left scrolls to later dates; a vertical drag rolls the view about the timeline, the date kept.
+        game.Execute("drag -300 0");
+        game.Execute("wait 1");
+        var date = Date(game);
+        Assert.True(date > system.MinDate.AddMonths(2));
+        Assert.NotEqual("nov. déc. janv. févr. mars", Months());
         var before = game.Camera.transform.position;
         game.Execute("drag 0 200");
         game.Execute("wait 1");
-        Assert.True(Date(game) > system.MinDate.AddMonths(2));
-        Assert.NotEqual("nov. déc. janv. févr. mars", Months());
+        Assert.Equal(date, Date(game));
         Assert.True(Math.Abs(game.Camera.transform.position.y - before.y) > 5);
 
         // Back to City: artist nodes and the orbit camera return, the Chrono page and asset nodes go.
@@ -82,17 +86,41 @@ public class ChronoTests
         var system = game.MainContainer.Resolve<IChronoSystem>();
         var roll = game.Camera.transform.rotation;
         for (var i = 0; i < 8; i++)
-            game.Execute("drag 0 -300");
+            game.Execute("drag 600 100");
         game.Execute("wait 2");
         Assert.Equal(system.MinDate, Date(game));
         Assert.Equal(system.MinZ, game.CameraTarget.position.z);
         Assert.NotEqual(roll, game.Camera.transform.rotation); // the roll is not clamped
         for (var i = 0; i < 8; i++)
-            game.Execute("drag 0 300");
+            game.Execute("drag -600 0");
         game.Execute("wait 2");
         Assert.Equal(system.MaxDate, Date(game));
         Assert.Equal(system.MaxZ, game.CameraTarget.position.z);
         Assert.Equal("2019", Highlighted());
+    }
+
+    // Tap the asset's node, rolling the view by a vertical drag of 100 px (about 43°) while that opens nothing: the
+    // current date and the four months before it are on the screen, and less than a full turn brings any node in front.
+    private static string Open(Game game, string title)
+    {
+        for (var i = 0; i < 8 && !(game.NavigationControl.View.Value is AssetPage); i++)
+        {
+            if (i > 0)
+                game.Execute("drag 0 100");
+            Assert.Equal("", game.Execute("tap " + title));
+        }
+        return game.Show();
+    }
+
+    [Fact]
+    public void AnAssetOfTheMonthsShownOpensOnceARollBringsItInFront()
+    {
+        var game = InChrono();
+        Assert.Contains("DateText: 4 avril 2019", Open(game, "Premières gouttes"));
+        game.Execute("key Escape");
+        game.Execute("press 2017");
+        game.Execute("wait 3");
+        Assert.Contains("DateText: 3 mars 2017", Open(game, "Le fleuve"));
     }
 
     [Fact]
