@@ -40,7 +40,7 @@ public class ArtistNode : TextNode
         SetTextCollider(NameText, CityText, GenreText);
 
         // Consulting an artist swaps its icon UVs immediately.
-        this.Artist.IsConsulted.Subscribe(UpdateIcon);
+        this.Artist.IsConsulted.Subscribe(UpdateIcon).AddTo(this);
     }
 
     private void UpdateIcon(bool isConsulted)
@@ -55,9 +55,9 @@ public class ArtistNode : TextNode
         depthAlpha = (1 - depthAlpha) * (1 - FadeGradator.Grade.Value) + depthAlpha;
 
         var group = (_page as IGroupPage)?.Group;
-        // Text shows only when the current page's group is this artist's city or genre. Otherwise
-        // the multiplier is 0 and every label is hidden.
-        var m = (group == Artist.City || group == Artist.Genre) ? NameGradator.Grade.Value : 0;
+        // Text shows only on a page with no group or whose group is this artist's city or genre.
+        // Otherwise the multiplier is 0 and every label is hidden.
+        var m = (group == null || group == Artist.City || group == Artist.Genre) ? NameGradator.Grade.Value : 0;
 
         UpdateTextFade(NameText, depthAlpha * m);
         UpdateTextFade(CityText, depthAlpha * m * GenreGradator.Grade.Value);

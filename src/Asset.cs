@@ -28,7 +28,7 @@ public class Asset : Entity
     private string _youtubeId;
     /// <summary>
     /// Needs a non-null Link. Takes everything after "watch?v=", so any following query parameters
-    /// stay in the id.
+    /// stay in the id; a link without it, such as a short link, gives its last path segment.
     /// </summary>
     [JsonIgnore] public string YoutubeId => _youtubeId ?? (_youtubeId = FilterYoutubeVideoId(Link.ToString()));
     [JsonIgnore] public AssetNode AssetNode => (AssetNode) Node;
@@ -44,7 +44,8 @@ public class Asset : Entity
 
     private string FilterYoutubeVideoId(string link)
     {
-        var videoId = link.Substring(link.IndexOf("watch?v=") + "watch?v=".Length);
+        var start = link.IndexOf("watch?v=");
+        var videoId = start < 0 ? link.Substring(link.LastIndexOf('/') + 1) : link.Substring(start + "watch?v=".Length);
         return videoId;
     }
 

@@ -13,7 +13,7 @@ public class AssetNode : Node
     internal void Start()
     {
         _meshFilter = GetComponent<MeshFilter>();
-        this.Asset.IsConsulted.Subscribe(UpdateIcon);
+        this.Asset.IsConsulted.Subscribe(UpdateIcon).AddTo(this);
     }
 
     private void UpdateIcon(bool isConsulted)

@@ -240,7 +240,7 @@ public class ChronoInputController : MonoBehaviour, IChronoInput
             delta = _lastPosition.Value - position.Value;
 
         _lastPosition = position;
-        return delta / Screen.dpi;
+        return delta / Constants.ScreenDpi;
     }
 
     public struct PositionRotation

@@ -73,7 +73,7 @@ public class NodeSelectionController : MonoBehaviour, INodeSelection
         // For example, 30 px at 200 dpi is 0.15 in, which is not below the 0.15 default, so it is
         // rejected as a drag.
         this.InputArea.PointerUp.Where(x => !_navigationPresenter.IsNavigating.Value && Time.realtimeSinceStartup - _clickTimer <= this.ClickTimeout &&
-            (Input.mousePosition.Distance(_mouseDownPosition) / Screen.dpi) < this.ClickTolerance &&
+            (Input.mousePosition.Distance(_mouseDownPosition) / Constants.ScreenDpi) < this.ClickTolerance &&
             Input.touchCount < 2).Subscribe(a =>
         {
             var node = this.GetNodeAt(Input.mousePosition);

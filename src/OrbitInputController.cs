@@ -196,8 +196,7 @@ public class OrbitInputController : MonoBehaviour, IOrbitInput
             delta = position.Value - _lastPositions[touch].Value;
 
         _lastPositions[touch] = position;
-        // Dividing by dpi makes drag speed independent of screen density; Screen.dpi can be zero
-        // on some devices.
-        return delta / Screen.dpi;
+        // Dividing by dpi makes drag speed independent of screen density.
+        return delta / Constants.ScreenDpi;
     }
 }

@@ -25,7 +25,7 @@ public class SwipeDetection : MonoBehaviour
         {
             // Distances in inches, as the other input controllers measure them.
             Vector2 position = Input.mousePosition;
-            var delta = (position - _pressPosition.Value) / Screen.dpi;
+            var delta = (position - _pressPosition.Value) / Constants.ScreenDpi;
             _pressPosition = null;
 
             if (Time.time - _pressTime <= MaxDuration && Mathf.Abs(delta.x) >= MinDistance && Mathf.Abs(delta.x) > 2 * Mathf.Abs(delta.y))

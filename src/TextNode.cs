@@ -58,8 +58,9 @@ public class TextNode : Node {
         texts.ForEach(
             t => {
                 t.ForceMeshUpdate();
+                // Each mesh's bounds are in its text's space: moved by the text's local position.
                 t.textInfo.meshInfo.Select(mi => mi.mesh.bounds)
-                    .ForEach(b => bounds.Encapsulate(b));
+                    .ForEach(b => bounds.Encapsulate(new Bounds(b.center + t.transform.localPosition, b.size)));
             }
         );
         transform.rotation = rotation;

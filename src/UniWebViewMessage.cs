@@ -10,7 +10,7 @@ public struct UniWebViewMessage {
 	public UniWebViewMessage(string rawMessage) {
 		this = default(UniWebViewMessage);
 		this.rawMessage = rawMessage;
-		var splitedMessage = rawMessage.Split(new string[] { "://" }, System.StringSplitOptions.None);
+		var splitedMessage = rawMessage.Split(new string[] { "://" }, 2, System.StringSplitOptions.None);
 		// Without "://" only rawMessage is set, and path and args stay null.
 		if (splitedMessage.Length < 2) {
 			Debug.LogError("Bad url scheme. Can not be parsed to UniWebViewMessage: " + rawMessage);
@@ -18,7 +18,7 @@ public struct UniWebViewMessage {
 		}
 		scheme = splitedMessage[0];
 		var rest = "";
-		// Further "://" pieces are joined without the separator.
+		// Only the first "://" splits, so the rest keeps any further ones.
 		for (var i=1; i<splitedMessage.Length; i++) {
 			rest += splitedMessage[i];
 		}
@@ -29,7 +29,7 @@ public struct UniWebViewMessage {
 		if (pathArgsArray.Length > 1) {
 			var argsArray = pathArgsArray[1].Split(new char[]{"&"[0]});
 			foreach (var arg in argsArray) {
-				var kvArray = arg.Split(new char[]{"="[0]});
+				var kvArray = arg.Split(new char[]{"="[0]}, 2);
 
 				// Pairs without "=" are dropped. A repeated key keeps its last value, and only
 				// values are unescaped.

@@ -40,10 +40,11 @@ public class UniWebViewPlayer : IVideoPlayer
     [Inject]
     internal void PostInject()
     {
-        // Builds the web view once, on the first navigation to a GalaxyPage.
+        // Builds the web view once, on the first navigation to a GalaxyPage, unless Show already has.
         _navigationPresenter.PostNavigation
             .To<GalaxyPage>()
             .FirstOrDefault()
+            .Where(_ => _webView == null)
             .SubscribeAndForget(_ => CreateWebView());
     }
 
@@ -83,11 +84,11 @@ public class UniWebViewPlayer : IVideoPlayer
 
         _webView.LoadHTMLString(html, null);
         _webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
-        // Fires as soon as loading is requested. A Subject does not replay, so only observers
-        // already subscribed receive it.
+        // Fires as soon as loading is requested: to observers already subscribed, and to the
+        // caller's when it subscribes.
         _loadComplete.OnNext(Unit.Default);
         
-        return _loadComplete;
+        return _loadComplete.StartWith(Unit.Default);
     }
 
     private void CreateWebView()
@@ -96,10 +97,11 @@ public class UniWebViewPlayer : IVideoPlayer
         _webView = webViewGameObject.AddComponent<UniWebView>();
         _webView.OnLoadComplete += delegate(UniWebView view, bool success, string errorMessage)
         {
-            // A failed load is only logged.
+            // A failed load is logged and forwarded to OnError subscribers.
             if (!success)
             {
                 Debug.LogError("Loading failed: " + errorMessage);
+                _onError.OnNext(errorMessage);
                 return;
             }
         };

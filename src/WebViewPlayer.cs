@@ -49,11 +49,11 @@ public class WebViewPlayer : IVideoPlayer
     }
 
     /// <summary>
-    /// Creates the web view once, on the first navigation to the galaxy page.
+    /// Creates the web view once, on the first navigation to the galaxy page, unless Show already has.
     /// </summary>
     [Inject]
     internal void PostInject()
-        => _navigationPresenter.PostNavigation.To<GalaxyPage>().FirstOrDefault().SubscribeAndForget(_ => CreateWebView());
+        => _navigationPresenter.PostNavigation.To<GalaxyPage>().FirstOrDefault().Where(_ => _webView == null).SubscribeAndForget(_ => CreateWebView());
     
     // Public Methods
 
@@ -84,9 +84,9 @@ public class WebViewPlayer : IVideoPlayer
         _webView.LoadHTML(html, null);
         _webView.SetVisibility(true);
         // Fires as soon as loading is requested. The same subject is returned on every call, so
-        // earlier subscribers also get this signal.
+        // earlier subscribers also get this signal; the caller's gets it when it subscribes.
         _loadComplete.OnNext(Unit.Default);
-        return _loadComplete;
+        return _loadComplete.StartWith(Unit.Default);
     }
 
     private void CreateWebView()

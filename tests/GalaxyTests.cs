@@ -80,6 +80,8 @@ public class GalaxyTests
         Assert.DoesNotContain("Alma Rivière", show);
         Assert.Equal(quebec.transform.position, Orbit(game).Target.Value);
         Assert.Equal(quebec.CameraDistance, Orbit(game).Distance.Value, 3);
+        // The label's collider spans its three texts, from the name's top (y 0) to the genre's bottom (-0.525), at half height.
+        Assert.Equal(0.525f / 2, game.FindNode("Eva Sable").GetComponent<BoxCollider>().size.y, 3);
 
         game.Execute("tap Eva Sable");
         show = game.Show();
@@ -107,6 +109,32 @@ public class GalaxyTests
         game.Execute("drag 100 0");
         game.Execute("wait 2");
         Assert.Equal(far * 25 / 30, orbit.Rotation.Value.eulerAngles.y - before.eulerAngles.y, 1);
+    }
+
+    // A screen that does not report its density (dpi 0) is taken as 96 dpi: taps, drags, swipes and the timeline work.
+    [Fact]
+    public void AnUnknownScreenDensityIsTakenAs96Dpi()
+    {
+        var game = AppFixture.AtGalaxy();
+        Screen.dpi = 0;
+        var start = Orbit(game).Rotation.Value;
+        game.Execute("drag 100 0");
+        game.Execute("wait 2");
+        Assert.True(Orbit(game).Rotation.Value.eulerAngles.y - start.eulerAngles.y > 1);
+        game.Execute("tap Québec");
+        game.Execute("tap Dario Vent");
+        game.Execute("drag -300 0");
+        Assert.Contains("NameText: Eva Sable", game.Show());
+
+        game.Execute("key Escape");
+        game.Execute("key Escape");
+        game.Execute("press ChronoButton");
+        game.Execute("wait 2");
+        var chrono = game.MainContainer.Resolve<IChronoInput>();
+        var date = chrono.CurrentDate.Value;
+        game.Execute("drag 300 0");
+        game.Execute("wait 1");
+        Assert.True(chrono.CurrentDate.Value < date);
     }
 
     [Fact]

@@ -106,7 +106,15 @@ public class PageTests
     [Fact]
     public void VideoPagePlaysTheArtistsPlaylistAtTheAssetAndBlanksOnLeaving()
     {
-        var game = AppFixture.AtGalaxy();
+        // Shown before the first galaxy page: the caller hears it loaded, and the galaxy page makes no second web view.
+        var game = AppFixture.NewGame();
+        var player = game.MainContainer.Resolve<IVideoPlayer>();
+        var loaded = false;
+        player.Show(game.MainContainer.Resolve<Application>().RootViewModel.Assets[0]).Subscribe(_ => loaded = true);
+        Assert.True(loaded);
+        player.Hide();
+        game.Execute("press CloseButton");
+
         game.Execute("press GenreButton");
         game.Execute("wait 2");
         game.Execute("tap Hip-hop");
@@ -132,7 +140,11 @@ public class PageTests
         var errors = new List<string>();
         player.OnError.Subscribe(errors.Add);
         var model = game.MainContainer.Resolve<Application>().RootViewModel;
-        player.Show(model.Assets.Single(a => a.Title == "Rencontre avec Alma"));
+        var loaded = false;
+        player.Show(model.Assets.Single(a => a.Title == "Rencontre avec Alma")).Subscribe(_ => loaded = true);
+        Assert.True(loaded);
+        game.Execute("tap Québec");
+        game.Execute("press BackButton"); // its first galaxy page after Show: the same web view
         var web = UnityEngine.Object.FindObjectsOfType<WebViewObject>().Single();
         Assert.True(web.Visible);
         Assert.Contains("var playlist = ['alma11','alma12','alma13'];", web.HTML);
