@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Silphid.Showzup;
 using UnityEngine;
 using Xunit;
@@ -144,11 +145,13 @@ public class StartTests
     }
 
     // The join as the start leaves it: types from TypeInt (Id in declaration order), groups' artists, labels with the
-    // unknown one falling back, the timeline of dated assets only, oldest first, and its bounds.
+    // unknown one falling back, the timeline of dated assets only, oldest first, and its bounds; a type name in the data
+    // that is not one of the app's types is refused.
     [Fact]
     public void TheStartJoinsTheData()
     {
-        var model = ModelOf(AppFixture.NewGame());
+        var game = AppFixture.NewGame();
+        var model = ModelOf(game);
         Artist A(string name) => model.Artists.Single(a => a.Name == name);
         Asset Of(string title) => model.Artists.SelectMany(a => a.Assets).Single(a => a.Title == title);
 
@@ -175,5 +178,8 @@ public class StartTests
         Assert.Same(model.Assets, Of("Sans date").ChronoAssets);
         Assert.Equal(new DateTime(2017, 3, 3), model.AssetMinDate);
         Assert.Equal(new DateTime(2019, 6, 21), model.AssetMaxDate);
+
+        var settings = game.MainContainer.Resolve<JsonSerializerSettings>();
+        Assert.Throws<JsonSerializationException>(() => JsonConvert.DeserializeObject<object>("{\"$type\": \"System.Object\"}", settings));
     }
 }
