@@ -81,12 +81,12 @@ public class Artist : Entity
         if (_currentArtistGroup.Count <= 1)
             return null;
 
-        var sameGenreArtistIndex = _currentArtistGroup.IndexOf(this);
-        var sameGenreArtist = sameGenreArtistIndex > 0 ? _currentArtistGroup[sameGenreArtistIndex - 1] : _currentArtistGroup[_currentArtistGroup.Count - 1];
+        var artistIndex = _currentArtistGroup.IndexOf(this);
+        var previousArtist = artistIndex > 0 ? _currentArtistGroup[artistIndex - 1] : _currentArtistGroup[_currentArtistGroup.Count - 1];
         // The neighbour inherits the menu origin and the group so browsing can continue from it.
-        sameGenreArtist.PageLoadedFromArtistMenu = this.PageLoadedFromArtistMenu;
-        sameGenreArtist.SetCurrentArtistGroup(_currentArtistGroup);
-        return sameGenreArtist;
+        previousArtist.PageLoadedFromArtistMenu = this.PageLoadedFromArtistMenu;
+        previousArtist.SetCurrentArtistGroup(_currentArtistGroup);
+        return previousArtist;
     }
 
     /// <summary>
@@ -97,11 +97,11 @@ public class Artist : Entity
         if (_currentArtistGroup.Count <= 1)
             return null;
 
-        var sameGenreArtistIndex = _currentArtistGroup.IndexOf(this);
-        var sameGenreArtist = sameGenreArtistIndex < _currentArtistGroup.Count - 1 ? _currentArtistGroup[sameGenreArtistIndex + 1] : _currentArtistGroup[0];
-        sameGenreArtist.PageLoadedFromArtistMenu = this.PageLoadedFromArtistMenu;
-        sameGenreArtist.SetCurrentArtistGroup(_currentArtistGroup);
-        return sameGenreArtist;
+        var artistIndex = _currentArtistGroup.IndexOf(this);
+        var nextArtist = artistIndex < _currentArtistGroup.Count - 1 ? _currentArtistGroup[artistIndex + 1] : _currentArtistGroup[0];
+        nextArtist.PageLoadedFromArtistMenu = this.PageLoadedFromArtistMenu;
+        nextArtist.SetCurrentArtistGroup(_currentArtistGroup);
+        return nextArtist;
     }
 
     public bool IsEPAlbumExist => ArtistItems.Any(x => x.Header.Name == Label.EPAlbum.LabelName);

@@ -10,8 +10,8 @@ public static class CameraUtils
     public static float GetDotProductForDepth(Vector3 position, Vector3 cameraPosition, Vector3 cameraTargetPosition)
     {
         var cameraForwardNorm = (cameraPosition - cameraTargetPosition).normalized;
-        var normWaveDestinationVector = (position - cameraTargetPosition).normalized;
+        var positionDirectionNorm = (position - cameraTargetPosition).normalized;
 
-        return cameraForwardNorm.Dot(normWaveDestinationVector);
+        return cameraForwardNorm.Dot(positionDirectionNorm);
     }
 }

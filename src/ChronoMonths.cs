@@ -63,10 +63,10 @@ public class ChronoMonths : MonoBehaviour
     internal void Update()
     {
         var now = ChronoInput.CurrentDate.Value;
-        var startftMonth = new DateTime(now.Year, now.Month, 1);
+        var firstOfMonth = new DateTime(now.Year, now.Month, 1);
         // Labels start FirstMonthDelta months from the current month's first day; with -4 and
         // count 5 they cover four months back up to the current month.
-        var minDate = startftMonth.AddMonths(FirstMonthDelta);
+        var minDate = firstOfMonth.AddMonths(FirstMonthDelta);
 
         _months.ForEach((i, month) => UpdateMonth(month, minDate.AddMonths(i)));
     }
