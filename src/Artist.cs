@@ -123,7 +123,7 @@ public class Artist : Entity
             .GroupBy(a => a.Label)
             .Select(x => new {Label = x.Key, List = new AssetList(x.Key, x.ToList())})
             .OrderBy(x => x.Label.Priority)
-            .Select(x => (ArtistItem) x.List);
+            .Select(x => x.List);
 
         foreach (var assetList in assetLists)
             yield return assetList;

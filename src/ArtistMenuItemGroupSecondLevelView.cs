@@ -28,9 +28,7 @@ public class ArtistMenuItemGroupSecondLevelView : ArtistMenuItemGroupView<Artist
         // The count is computed once at load and is not refreshed afterwards.
         this.Bind(Counter, GetCount());
 
-        var result = base.Load();
-
-        return result;
+        return base.Load();
     }
 
     /// <summary>

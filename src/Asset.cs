@@ -45,8 +45,7 @@ public class Asset : Entity
     private string FilterYoutubeVideoId(string link)
     {
         var start = link.IndexOf("watch?v=");
-        var videoId = start < 0 ? link.Substring(link.LastIndexOf('/') + 1) : link.Substring(start + "watch?v=".Length);
-        return videoId;
+        return start < 0 ? link.Substring(link.LastIndexOf('/') + 1) : link.Substring(start + "watch?v=".Length);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ public class ChronoMonths : MonoBehaviour
 
     private void AddMonth()
     {
-        var gameObject = (GameObject)Instantiate(Template.gameObject, Parent);
+        var gameObject = Instantiate(Template.gameObject, Parent);
         gameObject.SetActive(true);
         _months.Add(gameObject.GetComponent<ChronoMonth>());
     }

@@ -12,7 +12,6 @@ public class MainInstaller : MonoInstaller
     {
         Container.Bind<IDeviceOrientationController>().FromInstance(DeviceOrientationController);
         Container.Bind<ILoadingController>().FromInstance(LoadingController);
-        var firstLoading = new CompositeDisposable();
-        Container.Bind<CompositeDisposable>().WithId("FirstLoading").FromInstance(firstLoading);
+        Container.Bind<CompositeDisposable>().WithId("FirstLoading").FromInstance(new CompositeDisposable());
     }
 }

@@ -417,7 +417,7 @@ public class NodeSystem : MonoBehaviour, INodeSystem, IModeService, IChronoSyste
     {
         foreach (var city in _model.Cities)
         {
-            var cityGameObject = (GameObject) Instantiate(_nodeTemplates.City, transform);
+            var cityGameObject = Instantiate(_nodeTemplates.City, transform);
             var node = cityGameObject.GetComponent<GroupNode>();
             
             node.Entity = city;
@@ -435,7 +435,7 @@ public class NodeSystem : MonoBehaviour, INodeSystem, IModeService, IChronoSyste
     {
         foreach (var genre in _model.Genres)
         {
-            var genreGameObject = (GameObject)Instantiate(_nodeTemplates.Genre, transform);
+            var genreGameObject = Instantiate(_nodeTemplates.Genre, transform);
             var node = genreGameObject.GetComponent<GroupNode>();
             
             node.Entity = genre;
@@ -453,7 +453,7 @@ public class NodeSystem : MonoBehaviour, INodeSystem, IModeService, IChronoSyste
     {
         foreach (var artist in _model.Artists)
         {
-            var artistGameObject = (GameObject)Instantiate(_nodeTemplates.Artist, transform);
+            var artistGameObject = Instantiate(_nodeTemplates.Artist, transform);
             var node = artistGameObject.GetComponent<ArtistNode>();
             
             node.Entity = artist;
@@ -471,7 +471,7 @@ public class NodeSystem : MonoBehaviour, INodeSystem, IModeService, IChronoSyste
     {
         foreach (var asset in _model.Assets)
         {
-            var assetGameObject = (GameObject)Instantiate(_nodeTemplates.Asset, transform);
+            var assetGameObject = Instantiate(_nodeTemplates.Asset, transform);
             var node = assetGameObject.GetComponent<AssetNode>();
 
             node.Entity = asset;
