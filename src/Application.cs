@@ -55,7 +55,7 @@ public class Application : CoreApplication
         _navigationPresenter.Navigation.From<ArtistMenuPage>().Subscribe(a =>
         {
             Screen.autorotateToLandscapeLeft = Screen.autorotateToLandscapeRight = true;
-            Screen.orientation = (int)Input.deviceOrientation > 4 ? ScreenOrientation.Portrait : (ScreenOrientation)Input.deviceOrientation;
+            Screen.orientation = Input.deviceOrientation > DeviceOrientation.LandscapeRight ? ScreenOrientation.Portrait : (ScreenOrientation)Input.deviceOrientation;
             UniRx.Observable.NextFrame(FrameCountType.Update).SubscribeAndForget(x => Screen.orientation = ScreenOrientation.AutoRotation);
         });
 

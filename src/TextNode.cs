@@ -53,7 +53,7 @@ public class TextNode : Node {
         var rotation = transform.rotation;
         // Rotation is zeroed while meshes are measured so the bounds are axis aligned, then
         // restored.
-        transform.rotation = Quaternion.Euler(0, 0, 0);
+        transform.rotation = Quaternion.identity;
         var bounds = new Bounds(center, Vector3.zero);
         texts.ForEach(
             t => {

@@ -137,7 +137,7 @@ public class UIController : MonoBehaviour
         }
         else
         {
-            OrbitCameraController.AnimDistanceTo(30f, 1);
+            OrbitCameraController.AnimDistanceTo(GalaxyPage.InitialCameraDistance, 1);
             _nodeSystem.ChangeMode(mode).SubscribeAndForget();
         }
     }
