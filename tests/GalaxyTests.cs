@@ -5,7 +5,7 @@ using UnityEngine;
 using Vectrosity;
 using Xunit;
 
-// Jobs 4 to 7: mode buttons, group and artist pages from the galaxy, orbit input, back.
+// Mode buttons, group and artist pages from the galaxy, orbit input, back.
 public class GalaxyTests
 {
     private static IOrbitCameraController Orbit(Game game) => game.MainContainer.Resolve<IOrbitCameraController>();

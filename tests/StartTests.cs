@@ -1,4 +1,4 @@
-// Jobs 1, 2, 3, 13 and 14 (issue 5): the start, the tutorial, a failed load, analytics and the consulted marks,
+// The start, the tutorial, a failed load, analytics and the consulted marks,
 // through the host's scenes and input lines; then the rules of the data's join that the start leaves.
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ public class StartTests
 {
     private static Model ModelOf(Game game) => game.MainContainer.Resolve<global::Application>().RootViewModel;
 
-    // Job 1: the loading display first, then the data joined, the galaxy in City mode, the loading gone, the tutorial.
+    // The loading display first, then the data joined, the galaxy in City mode, the loading gone, the tutorial.
     [Fact]
     public void StartShowsLoadingThenBuildsTheGalaxyThenTheTutorial()
     {
@@ -48,7 +48,7 @@ public class StartTests
         Assert.Equal("page: TutorialPage", game.Show());
     }
 
-    // Job 2: closing the tutorial records it and presents the galaxy alone in the history; the next start skips it.
+    // Closing the tutorial records it and presents the galaxy alone in the history; the next start skips it.
     [Fact]
     public void ClosingTheTutorialPresentsTheGalaxyAndLaterStartsSkipIt()
     {
@@ -67,7 +67,7 @@ public class StartTests
         Assert.Single(game.NavigationControl.History);
     }
 
-    // Job 3: no content server: the error page, no loading left shown, and nothing thrown in the frames after.
+    // No content server: the error page, no loading left shown, and nothing thrown in the frames after.
     [Fact]
     public void UnreachableContentServerShowsTheErrorPage()
     {
@@ -94,7 +94,7 @@ public class StartTests
         Assert.StartsWith("Startup failed: ", Assert.Single(logs));
     }
 
-    // Job 13: each page shown and each mode change reach both the analytics web view and Google Analytics; pause and
+    // Each page shown and each mode change reach both the analytics web view and Google Analytics; pause and
     // resume reach the web view; names are quoted with their quotes escaped.
     [Fact]
     public void PagesModesAndPausesAreReported()
@@ -117,7 +117,7 @@ public class StartTests
         Assert.Equal(@"viewEvent('Artist-L\'Orage \\o/');", webView.EvaluatedScripts.Last());
     }
 
-    // Job 14: an opened artist page and an opened video page mark their nodes consulted; saved on pause, the marks
+    // An opened artist page and an opened video page mark their nodes consulted; saved on pause, the marks
     // come back after a restart, and only on those nodes.
     [Fact]
     public void ConsultedMarksSurviveARestart()
