@@ -37,7 +37,7 @@ public class AssetLines : MonoBehaviour
 
     public int PointGroupSize = 30;
 
-    bool _visiblityAdded = false;
+    bool _visibilityAdded = false;
     bool _isActive = true;
 
     private List<AssetLine> _assetLines;
@@ -121,7 +121,7 @@ public class AssetLines : MonoBehaviour
                 // Visibility hooks are attached on the first visible pass only. Each line then
                 // enables its VectorObject3D only while its renderer is on screen, and the line is
                 // seeded with its current isVisible.
-                if (!_visiblityAdded)
+                if (!_visibilityAdded)
                 {
                     var gameObjectLine = assetLine.Line.rectTransform.gameObject;
                     Visibility visibility = gameObjectLine.AddComponent<Visibility>();
@@ -134,7 +134,7 @@ public class AssetLines : MonoBehaviour
             }
         }
 
-        if (!_visiblityAdded && isVisible) _visiblityAdded = true;
+        if (!_visibilityAdded && isVisible) _visibilityAdded = true;
     }
 
     public void StartFading(bool visible)
