@@ -17,11 +17,8 @@ public struct UniWebViewMessage {
 			return;
 		}
 		scheme = splitedMessage[0];
-		var rest = "";
 		// Only the first "://" splits, so the rest keeps any further ones.
-		for (var i=1; i<splitedMessage.Length; i++) {
-			rest += splitedMessage[i];
-		}
+		var rest = splitedMessage[1];
 
 		var pathArgsArray = rest.Split(new char[]{"?"[0]});
 		path = pathArgsArray[0].TrimEnd(new char[]{"/"[0]});
